@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ICamera
+{
+    void EnableCamera( bool enab );
+};

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ICardCallBack
+{
+    void CardPicked( CardMove cm );
+};

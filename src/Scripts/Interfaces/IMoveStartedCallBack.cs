@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IMoveStartedCallBack
+{
+	void MoveStarted( SgoMove cm );
+}
