@@ -1,12 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-public interface ICamera
-{
-	void EnableCamera(bool enab);
-}
-
-
 public class SummaryScreen : MonoBehaviour, ICamera
 {
 	public delegate void notificationDelegate();

@@ -2,5 +2,5 @@ using UnityEngine;
 
 public interface ICardCallBack
 {
-    void CardPicked( CardMove cm );
+    void CardPicked( SgoMove cm );
 };

@@ -104,6 +104,8 @@ public class ReelControl : MonoBehaviour {
 			if (r != null)
 			{
 				rgoList.Add(r);
+				r.InitReel();
+				r.SetSymbolAnimations(new Dictionary<string, SymbolAnimationSetting>());
 			}
 
 			++reelIndex;
