@@ -372,6 +372,22 @@ public struct SExpandInfo
         CalcExpands();
     }
 
+    public bool HasSymbol(int reelIndex, ESymbols sym, out KeyValuePair<int, int> pos)
+    {
+        for (int offset = reelOffsetList[reelIndex].minOffset;
+            offset <= reelOffsetList[reelIndex].maxOffset; ++offset)
+        {
+            if (visibleSymbolDictList[reelIndex][offset] == sym)
+            {
+                pos = new KeyValuePair<int, int>(reelIndex, offset);
+                return true;
+            }
+        }
+
+        pos = new KeyValuePair<int, int>();
+        return false;
+    }
+
     public bool HasSymbols(int reelIndex, ESymbols sym, out HashSet<KeyValuePair<int, int>> posHash)
     {
         bool retVal = false;
