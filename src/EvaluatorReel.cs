@@ -963,6 +963,7 @@ public struct SExpandInfo
             if(ret != null)
             {
                 spwLst.Add(ret);
+                scatterPayAnticipationList.Add(ret);
             }
         }
 
@@ -1026,6 +1027,7 @@ public struct SExpandInfo
             if (ret != null)
             {
                 spwLst.Add(ret);
+                scatterPayAnticipationList.Add(ret);
             }
         }
 
