@@ -117,6 +117,7 @@ namespace UnityEngine
             try { c = (Component)Activator.CreateInstance(type, true); }
             finally { constructing = saved; }
             c.m_go = this;
+            if (c is MonoBehaviour) JsonFill.SerializedDefaults(c);
             components.Add(c);
             if (c is MonoBehaviour mb) Host.AddBehaviour(mb);
             if (c.Ticks) Host.AddTicker(c);

@@ -27,6 +27,15 @@ namespace UnityEngine
                     p.SetValue(target, Convert(v, p.PropertyType));
         }
 
+        // As Unity's serializer leaves a component: public arrays and lists empty, [Serializable] class fields created.
+        public static void SerializedDefaults(object target)
+        {
+            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (!f.IsInitOnly && !f.IsNotSerialized && f.DeclaringType.Assembly != typeof(Object).Assembly && f.GetValue(target) == null &&
+                    !(f.FieldType.IsArray && f.FieldType.GetElementType().IsArray))
+                    f.SetValue(target, Empty(f.FieldType));
+        }
+
         static object Empty(Type t)
         {
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);

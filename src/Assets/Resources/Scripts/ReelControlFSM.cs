@@ -455,6 +455,7 @@ public class ReelControlFSM : MonoBehaviour, IBonus
 				tornadoWilds.Add(pos);
 			}
 		}
+		Debug.Log("Tornado drops " + tornadoWilds.Count + " wilds");
 	}
 
 	private void TornadoReachedStop(int index)
