@@ -212,7 +212,8 @@ namespace UnityEngine
 
         public static float ShaderGlobal(string name) => Shader.globals.TryGetValue(name, out float v) ? v : 0f;
 
-        /// <summary>Destroys the scene, saves PlayerPrefs, and starts time again at zero (as a new scene load).</summary>
+        /// <summary>Destroys the scene, saves PlayerPrefs, starts time again at zero and seeds UnityEngine.Random with 0,
+        /// so that a run is the same whatever ran before it.</summary>
         public static void Reset()
         {
             foreach (GameObject go in sceneObjects.ToList())
@@ -234,6 +235,7 @@ namespace UnityEngine
             Input.Reset();
             Shader.globals.Clear();
             GuiButton = _ => false;
+            Random.Seed(0);
         }
 
         internal static void Print(string line)
