@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 
 namespace UnityEngine
@@ -10,12 +11,21 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material m_shared;
+        bool instanced;
         public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get => m_shared; set => m_shared = value; }
+        public Material sharedMaterial { get => m_shared; set { m_shared = value; instanced = false; } }
+        /// <summary>This renderer's own material: a shared material that another renderer uses is cloned first.</summary>
         public Material material
         {
-            get => m_shared ??= new Material((Shader)null);
-            set => m_shared = value;
+            get
+            {
+                if (m_shared == null) m_shared = new Material((Shader)null);
+                else if (!instanced && Host.AllObjects.OfType<Renderer>().Any(r => r != this && !r.destroyed && r.m_shared == m_shared))
+                    m_shared = new Material(m_shared);
+                instanced = true;
+                return m_shared;
+            }
+            set { m_shared = value; instanced = false; }
         }
         internal override void CopyEngineState(Component copy, Dictionary<Object, Object> map)
         {
@@ -72,6 +82,13 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source)
+        {
+            shader = source.shader;
+            mainTexture = source.mainTexture;
+            foreach (KeyValuePair<string, Color> c in source.colors) colors[c.Key] = c.Value;
+            name = source.name + " (Instance)";
+        }
         public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
         public void SetColor(string name, Color value) => colors[name] = value;
@@ -218,6 +235,7 @@ namespace UnityEngine
         public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font { name = fontname };
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = "Hello World";
