@@ -9,6 +9,7 @@ public static class Program
 	public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>
 	{
 		{ "reels", ReelsScene.Run },
+		{ "pieces", PiecesScene.Run },
 	};
 
 	public static int Main(string[] args)
