@@ -10,6 +10,7 @@ public static class Program
 	{
 		{ "reels", ReelsScene.Run },
 		{ "slot", SlotScene.Run },
+		{ "pieces", PiecesScene.Run },
 	};
 
 	public static int Main(string[] args)
