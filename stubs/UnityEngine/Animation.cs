@@ -55,7 +55,8 @@ namespace UnityEngine
         WrapMode m_wrap;
         bool wrapSet;
 
-        internal AnimationState(string name, AnimationClip clip) { this.name = name; this.clip = clip; }
+        // A state takes its clip's wrap mode when it is created; a later change of the clip's mode does not reach it.
+        internal AnimationState(string name, AnimationClip clip) { this.name = name; this.clip = clip; wrapMode = clip.wrapMode; }
 
         public string name { get; set; }
         public AnimationClip clip { get; }
