@@ -9,6 +9,9 @@ public static class Program
 	public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>
 	{
 		{ "reels", ReelsScene.Run },
+		{ "simplewheel", SimpleWheelScene.Run },
+		{ "pickcontrol", PickControlScene.Run },
+		{ "threepick", ThreePickScene.Run },
 	};
 
 	public static int Main(string[] args)
