@@ -12,6 +12,7 @@ public static class Program
 		{ "simplewheel", SimpleWheelScene.Run },
 		{ "pickcontrol", PickControlScene.Run },
 		{ "threepick", ThreePickScene.Run },
+		{ "pyramid", PyramidScene.Run },
 	};
 
 	public static int Main(string[] args)

@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+// Scene "pyramid" (job 13): a row of three pyramid boxes (PyrBoxTouched) with their two doors (PyrDoorTouched),
+// the "attach" node their award is pushed out on, an OutcomeFSM per box and the CustomFont awards are written in.
+// The pyramid game that deals the boxes is not in src/: Run calls the boxes as it would.
+public sealed class PyramidScene
+{
+	public PyrBoxTouched[] boxes = new PyrBoxTouched[3];
+	public GameObject[] doors = new GameObject[3];
+	public OutcomeFSM[] outcomes = new OutcomeFSM[3];
+	public CustomFont font;
+	public GameObject creditAwardPrefab, poopPrefab;
+
+	public static PyramidScene Build()
+	{
+		var scene = new PyramidScene();
+		Host.LoadScene(() =>
+		{
+			var root = new GameObject("Pyramid");
+			scene.font = ThreePickScene.DigitFont(root.transform);
+			scene.creditAwardPrefab = new GameObject("CreditAward");
+			Animation scaleIn = scene.creditAwardPrefab.AddComponent<Animation>();
+			scaleIn.clip = Host.AnimationClip("CreditScaleIn", 0.5f);
+			scene.poopPrefab = new GameObject("Poop");
+			scene.poopPrefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(new Shader { name = "Unlit/Texture" });
+			for (int k = 0; k < 3; k++)
+			{
+				var boxGo = new GameObject("Box_0_0_" + k);
+				boxGo.transform.parent = root.transform;
+				boxGo.transform.localPosition = new Vector3((k - 1) * 3, 0, 0);
+				boxGo.AddComponent<Animation>().AddClip(Host.AnimationClip("door_open", 1f), "door_open");
+				foreach (string side in new[] { "LeftDoor", "RightDoor" })
+				{
+					var door = new GameObject(side);
+					door.transform.parent = boxGo.transform;
+					door.AddComponent<MeshRenderer>();
+					door.AddComponent<BoxCollider>();
+					door.AddComponent<PyrDoorTouched>().boxGO = boxGo;
+					scene.doors[k] = scene.doors[k] ?? door;
+				}
+				var attach = new GameObject("attach");
+				attach.transform.parent = boxGo.transform;
+				Animation push = attach.AddComponent<Animation>();
+				push.clip = Host.AnimationClip("AwardPushOut", 0.5f);
+				push.AddClip(push.clip, "AwardPushOut");
+				scene.boxes[k] = boxGo.AddComponent<PyrBoxTouched>();
+				scene.boxes[k].k = k;
+				scene.outcomes[k] = new GameObject("Outcome" + k).AddComponent<OutcomeFSM>();
+			}
+		});
+		return scene;
+	}
+
+	public string Award(int k)
+	{
+		return ThreePickScene.FontText(outcomes[k].textOb.transform);
+	}
+
+	public static void Run()
+	{
+		Host.Reset();
+		PyramidScene scene = Build();
+		Host.Step(2);
+
+		int[] values = { 50, 250, 100 };
+		Console.WriteLine("[host] deal the row: awards " + string.Join(", ", values));
+		for (int k = 0; k < 3; k++)
+		{
+			PyrBoxTouched box = scene.boxes[k];
+			scene.outcomes[k].SetTextAndAwardPrefabs(scene.font, scene.creditAwardPrefab, new GameObject[0], scene.poopPrefab, scene.poopPrefab, null, new Material(new Shader { name = "Greyed" }), null, null);
+			box.Outcome = scene.outcomes[k];
+			box.Outcome.OutcomeValue = values[k];
+			box.callbackPicked = (i, j, kk) =>
+			{
+				Console.WriteLine("[host] callbackPicked(" + i + "," + j + "," + kk + ")");
+				foreach (PyrBoxTouched b in scene.boxes) b.Touchable = false;
+				scene.boxes[kk].showAward = true;
+			};
+			box.callbackDone = (i, j, kk) => Console.WriteLine("[host] callbackDone(" + i + "," + j + "," + kk + ")");
+			box.Reset();
+		}
+		Host.Step();
+		foreach (PyrBoxTouched b in scene.boxes) b.Touchable = true;
+
+		Console.WriteLine("[host] click the left door of box 1");
+		Host.Click(scene.doors[1]);
+		Host.RunUntil(() => scene.boxes[1].Done, 3f);
+		Host.Step(2);
+		Console.WriteLine("[host] box 1 Done " + scene.boxes[1].Done + ", award shown " + scene.Award(1) + ", doors shown " +
+			scene.doors[1].GetComponent<Renderer>().enabled + ", other boxes Done " + scene.boxes[0].Done + " " + scene.boxes[2].Done);
+
+		Console.WriteLine("[host] click box 0's door after the pick (not touchable), then reveal the others");
+		Host.Click(scene.doors[0]);
+		scene.boxes[0].DoReveal();
+		scene.boxes[2].DoReveal();
+		Host.Step(3);
+		Console.WriteLine("[host] revealed: " + string.Join(", ", Enumerable.Range(0, 3).Select(k => "box " + k + " " + scene.Award(k) + " Done " + scene.boxes[k].Done)));
+	}
+}
