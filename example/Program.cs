@@ -13,6 +13,7 @@ public static class Program
 		{ "pickcontrol", PickControlScene.Run },
 		{ "threepick", ThreePickScene.Run },
 		{ "pyramid", PyramidScene.Run },
+		{ "pick", PickScene.Run },
 	};
 
 	public static int Main(string[] args)
