@@ -14,6 +14,7 @@ public static class Program
 		{ "threepick", ThreePickScene.Run },
 		{ "pyramid", PyramidScene.Run },
 		{ "pick", PickScene.Run },
+		{ "wheel", WheelScene.Run },
 	};
 
 	public static int Main(string[] args)
