@@ -103,10 +103,17 @@ public sealed class PickScene
 		return scene;
 	}
 
-	PickObjectTouch[] Gems()
+	/// <summary>The gems on show (a row's or the final ones).</summary>
+	public PickObjectTouch[] Gems()
 	{
 		return pick.pickTransforms.Concat(pick.finalPickTransforms).Select(t => t.GetComponentInChildren<PickObjectTouch>())
 			.Where(g => g != null && g.rend.enabled).ToArray();
+	}
+
+	/// <summary>The outcome under a gem's place.</summary>
+	public OutcomeFSM Outcome(PickObjectTouch gem)
+	{
+		return gem.transform.parent.GetComponentsInChildren<OutcomeFSM>().First();
 	}
 
 	int Buckets()
@@ -126,7 +133,7 @@ public sealed class PickScene
 		{
 			PickObjectTouch gem = Gems().First(g => g.Touchable);
 			Transform place = gem.transform.parent;
-			OutcomeFSM outcome = place.GetComponentsInChildren<OutcomeFSM>().First();
+			OutcomeFSM outcome = Outcome(gem);
 			Host.Click(gem.gameObject);
 			string shown = outcome.OutcomeResult + (outcome.OutcomeValue > 0 ? " " + ThreePickScene.FontText(outcome.textOb.transform) : "");
 			Host.RunUntil(() => pick.winMeter.DoneBanging() && (pick.BonusDone(out win) || Gems().Any(g => g.Touchable)), 15f);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -53,6 +54,31 @@ public sealed class PyramidScene
 		return scene;
 	}
 
+	public readonly List<string> calls = new List<string>();
+
+	/// <summary>Deals the row as the pyramid game does: each box gets its outcome and award, the callbacks (a pick makes
+	/// the other boxes untouchable and shows the award) and is reset; a frame later the boxes can be touched.</summary>
+	public void Deal(int[] values)
+	{
+		for (int k = 0; k < 3; k++)
+		{
+			PyrBoxTouched box = boxes[k];
+			outcomes[k].SetTextAndAwardPrefabs(font, creditAwardPrefab, new GameObject[0], poopPrefab, poopPrefab, null, new Material(new Shader { name = "Greyed" }), null, null);
+			box.Outcome = outcomes[k];
+			box.Outcome.OutcomeValue = values[k];
+			box.callbackPicked = (i, j, kk) =>
+			{
+				calls.Add("callbackPicked(" + i + "," + j + "," + kk + ")");
+				foreach (PyrBoxTouched b in boxes) b.Touchable = false;
+				boxes[kk].showAward = true;
+			};
+			box.callbackDone = (i, j, kk) => calls.Add("callbackDone(" + i + "," + j + "," + kk + ")");
+			box.Reset();
+		}
+		Host.Step();
+		foreach (PyrBoxTouched b in boxes) b.Touchable = true;
+	}
+
 	public string Award(int k)
 	{
 		return ThreePickScene.FontText(outcomes[k].textOb.transform);
@@ -64,38 +90,20 @@ public sealed class PyramidScene
 		PyramidScene scene = Build();
 		Host.Step(2);
 
-		int[] values = { 50, 250, 100 };
-		Console.WriteLine("[host] deal the row: awards " + string.Join(", ", values));
-		for (int k = 0; k < 3; k++)
-		{
-			PyrBoxTouched box = scene.boxes[k];
-			scene.outcomes[k].SetTextAndAwardPrefabs(scene.font, scene.creditAwardPrefab, new GameObject[0], scene.poopPrefab, scene.poopPrefab, null, new Material(new Shader { name = "Greyed" }), null, null);
-			box.Outcome = scene.outcomes[k];
-			box.Outcome.OutcomeValue = values[k];
-			box.callbackPicked = (i, j, kk) =>
-			{
-				Console.WriteLine("[host] callbackPicked(" + i + "," + j + "," + kk + ")");
-				foreach (PyrBoxTouched b in scene.boxes) b.Touchable = false;
-				scene.boxes[kk].showAward = true;
-			};
-			box.callbackDone = (i, j, kk) => Console.WriteLine("[host] callbackDone(" + i + "," + j + "," + kk + ")");
-			box.Reset();
-		}
-		Host.Step();
-		foreach (PyrBoxTouched b in scene.boxes) b.Touchable = true;
-
+		Console.WriteLine("[host] deal the row: awards 50, 250, 100");
+		scene.Deal(new[] { 50, 250, 100 });
 		Console.WriteLine("[host] click the left door of box 1");
 		Host.Click(scene.doors[1]);
 		Host.RunUntil(() => scene.boxes[1].Done, 3f);
 		Host.Step(2);
-		Console.WriteLine("[host] box 1 Done " + scene.boxes[1].Done + ", award shown " + scene.Award(1) + ", doors shown " +
-			scene.doors[1].GetComponent<Renderer>().enabled + ", other boxes Done " + scene.boxes[0].Done + " " + scene.boxes[2].Done);
+		Console.WriteLine("[host] " + string.Join(", ", scene.calls) + "; box 1 Done " + scene.boxes[1].Done + ", award shown " + scene.Award(1) +
+			", doors shown " + scene.doors[1].GetComponent<Renderer>().enabled + ", other boxes Done " + scene.boxes[0].Done + " " + scene.boxes[2].Done);
 
 		Console.WriteLine("[host] click box 0's door after the pick (not touchable), then reveal the others");
 		Host.Click(scene.doors[0]);
 		scene.boxes[0].DoReveal();
 		scene.boxes[2].DoReveal();
 		Host.Step(3);
-		Console.WriteLine("[host] revealed: " + string.Join(", ", Enumerable.Range(0, 3).Select(k => "box " + k + " " + scene.Award(k) + " Done " + scene.boxes[k].Done)));
+		Console.WriteLine("[host] calls " + scene.calls.Count + "; revealed: " + string.Join(", ", Enumerable.Range(0, 3).Select(k => "box " + k + " " + scene.Award(k) + " Done " + scene.boxes[k].Done)));
 	}
 }
