@@ -11,6 +11,12 @@ public static class Program
 		{ "reels", ReelsScene.Run },
 		{ "slot", SlotScene.Run },
 		{ "pieces", PiecesScene.Run },
+		{ "simplewheel", SimpleWheelScene.Run },
+		{ "pickcontrol", PickControlScene.Run },
+		{ "threepick", ThreePickScene.Run },
+		{ "pyramid", PyramidScene.Run },
+		{ "pick", PickScene.Run },
+		{ "wheel", WheelScene.Run },
 	};
 
 	public static int Main(string[] args)
