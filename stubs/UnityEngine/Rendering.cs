@@ -235,21 +235,31 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Fetches a file:/// or http:// url (the host's loopback server) when created.</summary>
+    /// <summary>Fetches a file:/// or http:// url (the host's loopback server) when created; with postData, posts it
+    /// with the headers.</summary>
     public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
-        public WWW(string url)
+        public WWW(string url) : this(url, null, null) { }
+
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
             try
             {
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
-                    bytes = File.ReadAllBytes(new Uri(url).LocalPath);
+                    bytes = File.ReadAllBytes(LocalPath(url));
                 else
                 {
-                    using HttpResponseMessage response = http.GetAsync(url).GetAwaiter().GetResult();
+                    using var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+                    if (postData != null)
+                    {
+                        request.Content = new ByteArrayContent(postData);
+                        foreach (KeyValuePair<string, string> h in headers ?? new Dictionary<string, string>())
+                            if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value)) request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    }
+                    using HttpResponseMessage response = http.Send(request);
                     if (!response.IsSuccessStatusCode) error = ((int)response.StatusCode) + " " + response.ReasonPhrase;
                     else bytes = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 }
@@ -259,6 +269,13 @@ namespace UnityEngine
                 error = e.Message;
             }
             bytes ??= Array.Empty<byte>();
+        }
+
+        /// <summary>The file of a file:// url; "file:///" + an absolute path (four slashes) is that path, as in Unity.</summary>
+        static string LocalPath(string url)
+        {
+            string path = Uri.UnescapeDataString(url.Substring("file://".Length)).TrimStart('/');
+            return Path.IsPathRooted(path) ? path : "/" + path;
         }
 
         public string url { get; }
