@@ -10,6 +10,7 @@ public static class Program
 	{
 		{ "reels", ReelsScene.Run },
 		{ "slot", SlotScene.Run },
+		{ "menu", MenuScene.Run },
 	};
 
 	public static int Main(string[] args)
