@@ -42,8 +42,6 @@ public sealed class MenuScene
 
 			s.canvas = Child(root, "ProceduralCanvas").AddComponent<ProceduralCanvas>();
 		});
-		// What the base game's Start does for Banking (ReelControlFSM calls it).
-		s.bank.InitInappPurchaseSystems();
 		return s;
 	}
 
@@ -88,6 +86,7 @@ public sealed class MenuScene
 		using var server = new GameServer();
 		Console.WriteLine("[host] server stand-in on loopback, serving " + Path.Combine("GameServer", "messages.json"));
 		MenuScene s = Build(server);
+		s.bank.InitInappPurchaseSystems();	// as the base game's Start does (ReelControlFSM)
 		Host.RunUntil(() => s.pump.messages.Count > 0, 5f);
 		foreach (MessageDef m in s.pump.messages)
 		{
