@@ -17,6 +17,7 @@ public static class Program
 		{ "pyramid", PyramidScene.Run },
 		{ "pick", PickScene.Run },
 		{ "wheel", WheelScene.Run },
+		{ "menu", MenuScene.Run },
 	};
 
 	public static int Main(string[] args)
