@@ -212,7 +212,8 @@ namespace UnityEngine
 
         public static float ShaderGlobal(string name) => Shader.globals.TryGetValue(name, out float v) ? v : 0f;
 
-        /// <summary>Destroys the scene, saves PlayerPrefs, and starts time again at zero (as a new scene load).</summary>
+        /// <summary>Destroys the scene, saves PlayerPrefs, and starts time again at zero and UnityEngine.Random again from seed 0
+        /// (as a new scene load in a new run).</summary>
         public static void Reset()
         {
             foreach (GameObject go in sceneObjects.ToList())
@@ -233,6 +234,7 @@ namespace UnityEngine
             OpenedUrls.Clear();
             Input.Reset();
             Shader.globals.Clear();
+            Random.Seed(0);
             GuiButton = _ => false;
         }
 
