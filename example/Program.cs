@@ -10,6 +10,7 @@ public static class Program
 	{
 		{ "reels", ReelsScene.Run },
 		{ "slot", SlotScene.Run },
+		{ "freespins", FreeSpinsScene.Run },
 	};
 
 	public static int Main(string[] args)

@@ -819,7 +819,7 @@ public class ReelControlFSM : MonoBehaviour, IBonus
 	{
 		public override void DoBeforeEntering(ReelControlFSM t)
 		{
-			if (!t.freeSpinRound)
+			if (!t.isBonusGame)
 			{
 				t.EnableBetButtons(true);
 			}
