@@ -18,6 +18,7 @@ public static class Program
 		{ "pick", PickScene.Run },
 		{ "wheel", WheelScene.Run },
 		{ "menu", MenuScene.Run },
+		{ "freespins", FreeSpinsScene.Run },
 	};
 
 	public static int Main(string[] args)
