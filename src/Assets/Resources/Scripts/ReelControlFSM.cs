@@ -621,10 +621,15 @@ public class ReelControlFSM : MonoBehaviour, IBonus
 		{
 			if (spw.ScatterPay.BonusName == cFreeSpinBonusName && spw.NumSymbolsMatched == spw.ScatterPay.MinMatchLen)
 			{
-				return cFreeSpinsAwarded[Mathf.RoundToInt(Mathf.Min(spw.NumSymbolsMatched, cFreeSpinsAwarded.Length - 1))];
+				return FreeSpinsFor(spw.NumSymbolsMatched);
 			}
 		}
 		return 0;
+	}
+
+	private static int FreeSpinsFor(int numScatters)
+	{
+		return cFreeSpinsAwarded[Mathf.RoundToInt(Mathf.Min(numScatters, cFreeSpinsAwarded.Length - 1))];
 	}
 
 	public void UpdateFreeSpinDisplay()
@@ -650,7 +655,7 @@ public class ReelControlFSM : MonoBehaviour, IBonus
 	{
 		numReelsBet			= numLines;
 		lineBet				= betPerLine;
-		numFreeSpins		= cFreeSpinsAwarded[Mathf.RoundToInt(Mathf.Min(numScatters, cFreeSpinsAwarded.Length - 1))];
+		numFreeSpins		= FreeSpinsFor(numScatters);
 	}
 
 	public void StartBonus(long startingCredits)
