@@ -126,7 +126,7 @@ public sealed class FreeSpinsScene
 		s.PlayRound();
 		Console.WriteLine("[host] round over: bonus game shows \"" + s.witch.lineBetText.text.Trim() + "\", GetCreditsWon " + s.witch.GetCreditsWon());
 		s.slot.Print(s.slot.WaitForReady());
-		Console.WriteLine("[host] free-spin gadget shown " + s.slot.bank.freeSpinGadget.activeSelf);
+		Console.WriteLine("[host] free-spin gadget shown " + s.slot.bank.freeSpinGadget.activeSelf + ", total bet " + s.slot.totalBetMeter.GetComponent<UnityEngine.UI.Text>().text);
 		Host.Reset();
 	}
 }

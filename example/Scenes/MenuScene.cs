@@ -33,6 +33,7 @@ public sealed class MenuScene
 			s.bank.maxSpinButton = b[0];
 			s.bank.spinButton = b[1];
 			s.bank.buyButton = b[2];
+			s.bank.buyButton.onClick.AddListener(s.bank.DisplayInAppMenu);
 			s.bank.menuButton = b[3];
 			s.bank.leftBetButton = b[4];
 			s.bank.rightBetButton = b[5];
@@ -95,8 +96,9 @@ public sealed class MenuScene
 		}
 
 		Host.Run(1f);
-		Console.WriteLine("[host] Banking.DisplayInAppMenu()");
-		s.bank.DisplayInAppMenu();
+		s.bank.EnableMenuButtons(true);	// as the base game's ReadyState does
+		Console.WriteLine("[host] click Buy");
+		Host.Click(s.bank.buyButton);
 		Host.RunUntil(() => s.DialogButtons().Length > 0, 5f);
 		s.PrintDialog();
 

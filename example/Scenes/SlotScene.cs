@@ -15,7 +15,7 @@ public sealed class SlotScene
 	public Banking bank;
 	public TextMesh lineBetText;
 	public Bangup creditMeter, winMeter, totalBetMeter;
-	public Button spinButton, maxSpinButton, leftBetButton, rightBetButton;
+	public Button spinButton, maxSpinButton, buyButton, leftBetButton, rightBetButton;
 	public AchievementController achievements;
 	public GameObject bigWinBanner, biggestWinBanner;
 
@@ -94,7 +94,8 @@ public sealed class SlotScene
 		bank.mainCanvasGO = canvas;
 		bank.maxSpinButton = maxSpinButton = UiButton(canvas, "MaxSpin");
 		bank.spinButton = spinButton = UiButton(canvas, "Spin");
-		bank.buyButton = UiButton(canvas, "Buy");
+		bank.buyButton = buyButton = UiButton(canvas, "Buy");
+		bank.buyButton.onClick.AddListener(bank.DisplayInAppMenu);
 		bank.menuButton = UiButton(canvas, "Menu");
 		bank.leftBetButton = leftBetButton = UiButton(canvas, "BetDown");
 		bank.rightBetButton = rightBetButton = UiButton(canvas, "BetUp");
@@ -228,6 +229,8 @@ public sealed class SlotScene
 		Console.WriteLine("[host] start: credits " + s.Credits() + ", total bet " + s.totalBetMeter.GetComponent<Text>().text);
 
 		s.Spin("spin 1");
+		Console.WriteLine("[host] click Buy (no server here)");
+		Host.Click(s.buyButton);
 		Console.WriteLine("[host] click bet up twice");
 		Host.Click(s.rightBetButton);
 		Host.Click(s.rightBetButton);

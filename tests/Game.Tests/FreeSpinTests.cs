@@ -57,6 +57,7 @@ public class FreeSpinTests : HostTest
 		Assert.Equal(960 + won, s.slot.bank.CurrentCredits);
 		Assert.Equal("\nBonus pays " + won + " credits", s.slot.lineBetText.text);
 		Assert.False(s.slot.bank.freeSpinGadget.activeSelf);
+		Assert.Equal("50", s.slot.totalBetMeter.GetComponent<UnityEngine.UI.Text>().text);
 	}
 
 	[Fact]

@@ -41,7 +41,9 @@ public class MessageTests : HostTest, IDisposable
 	public void TheServersInAppMenuReachesTheDialogsButtonsAndTextsAndItsButtonsActByName()
 	{
 		MenuScene s = Open();
-		ShowMenu(s);
+		s.bank.EnableMenuButtons(true);
+		Host.Click(s.bank.buyButton);
+		Assert.True(Host.RunUntil(() => s.DialogButtons().Length > 0, 5f));
 
 		Assert.Equal(new[] { "Holiday credits", "5000 credits for $0.99" }, Texts(s));
 		Text offer = s.canvas.GetComponentsInChildren<Text>()[1];

@@ -65,15 +65,16 @@ public class SlotGameTests : HostTest
 		SlotScene s = Start("slot");
 		float start = Time.time;
 		Host.Click(s.spinButton);
-		Host.RunUntil(() => s.game.rgoList[0].DoneSpinning(), 5f);
+		Host.RunUntil(() => Stopped(s.game), 5f);
 		float normal = Time.time - start;
 		s.WaitForReady();
 
+		// pressed before the staggered reels have all started: the press waits for them, then stops them all
 		start = Time.time;
 		Host.Click(s.spinButton);
-		Host.Step(5);
+		Host.Step(4);
 		Host.Click(s.spinButton);
-		Host.RunUntil(() => s.game.rgoList[0].DoneSpinning(), 5f);
+		Host.RunUntil(() => Stopped(s.game), 5f);
 
 		Assert.True(Time.time - start < normal - 0.3f);
 	}
@@ -86,9 +87,14 @@ public class SlotGameTests : HostTest
 		s.Spin("spin 1");
 		long credits = s.bank.CurrentCredits;
 		Assert.Equal(980, credits);
+		Assert.True(PlayerPrefs.HasKey("SEED1"));
+		var kept = new CALRERARandom();
+		kept.InitSeeds((uint)PlayerPrefs.GetInt("SEED1"), (uint)PlayerPrefs.GetInt("SEED2"), (uint)PlayerPrefs.GetInt("SEED3"));
 
 		Host.Reset();
-		s = Start("slot");
+		s = SlotScene.Build();
+		Assert.Equal(kept.GetRand(), s.rng.GetRand());
+		Host.Step(2);
 
 		Assert.Equal(credits, s.bank.CurrentCredits);
 		Assert.Equal("20", s.totalBetMeter.GetComponent<UnityEngine.UI.Text>().text);

@@ -400,6 +400,7 @@ public class ReelControlFSM : MonoBehaviour, IBonus
 		}
 		CheatCheck(stops);
 		DrawTornado();
+		rng.SaveSeeds();
 		Debug.Log("Spin to stops " + string.Join(",", stopsList));
 
 		float delay = 0f;
@@ -750,7 +751,7 @@ public class ReelControlFSM : MonoBehaviour, IBonus
 
 	protected bool SkillStopTransition()
 	{
-		return spinPressed && rgoList.Exists(r => r.ReadyToSkillStop());
+		return spinPressed && rgoList.TrueForAll(r => r.ReadyToSkillStop() || r.ReadyToSpin());
 	}
 
 	protected bool DoneSpinningTransition()
@@ -912,6 +913,7 @@ public class ReelControlFSM : MonoBehaviour, IBonus
 			long credits = t.activeBonus.GetCreditsWon() * t.activeBonus.GetMultiplierWon();
 			t.activeBonus = null;
 			t.bank.SetBank(cBankName);
+			t.bank.UpdateTotalBetMeter(t.TotalBet);
 			t.lineBetText.text = "\nBonus pays " + credits + " credits";
 			if (credits > 0)
 			{
