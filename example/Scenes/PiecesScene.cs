@@ -103,11 +103,9 @@ public sealed partial class PiecesScene
 			Show("sprite SPINBUTTON " + panel.width + "x" + panel.height + " origin " + flag + ": mesh " + Box(panel));
 		}
 
-		// At half speed each frame event of these 30 fps clips falls in a frame of its own.
 		coin.anim.Stop();
-		coin.anim["base"].speed = 0.5f;
 		coin.anim.Play("base");
-		Show("COIN playing \"base\" at half speed, frame each frame:" + Frames(7));
+		Show("COIN playing \"base\" at 30 frames a second, frame each frame:" + Frames(7));
 		int[] flip = { coin.animDesc[0].frameIndexes[2], coin.animDesc[0].frameIndexes[1] };
 		coin.CreateAnimation(flip, "flip", WrapMode.Once);
 		coin.anim["flip"].speed = 0.5f;

@@ -114,7 +114,7 @@ public class TextureMgr
 
 		if(!NameExists(textureName))
 		{
-			nameToTextureDescriptionIndex[textureName.ToUpper()] = nameToTextureDescriptionIndex.Count;
+			nameToTextureDescriptionIndex[textureName.ToUpper()] = index;
 
 			SortedDictionary<int, int> renderSortedDictionary = new SortedDictionary<int, int>();
 			if(!nameToSortedFrameDictionary.ContainsKey(baseName))

@@ -84,9 +84,11 @@ public class MessageTests : HostTest, IDisposable
 			+ "'buttons':[{'name':'close'}BUY]}";
 		Func<string, string, string, string> ad = (name, date, buy) => menu.Replace("NAME", name).Replace("DATE", date).Replace("BUY", buy);
 		server.Messages = ("{'ads':[" + ad("future", "2099-01-01", "") + "," + ad("newest", "2024-06-01", ",{'name':'buy'}") + ","
-			+ ad("older", "2024-02-01", "") + "],'bonuses':[{'name':'daily','startdate':'2024-04-01'}],'settings':[{'name':'undated'}]}").Replace('\'', '"');
+			+ ad("older", "2024-02-01", "") + "],'bonuses':[{'name':'daily','type':'EBD_scratchcard','startdate':'2024-04-01'}],"
+			+ "'settings':[{'name':'undated','type':'ESD_weekly'}]}").Replace('\'', '"');
 
 		MenuScene s = Open(false);
+		// a bonus and a settings message of types the game does not know parse as invalid; the fetch keeps them all
 		Assert.Equal(new[] { "older", "daily", "newest", "future", "undated" }, s.pump.messages.Select(m => m.GetName()));
 
 		ShowMenu(s);
@@ -171,7 +173,7 @@ public class MessageTests : HostTest, IDisposable
 		Assert.Equal(new[] { "b.jpg" }, bonus.GetImagesToLoad());
 
 		Assert.Equal(BonusDef.EBDType.EBD_invalid, BonusDef.Parse(Json("{'type':'9'}")).GetSubType());
-		Assert.Throws<ArgumentException>(() => BonusDef.Parse(Json("{'type':'EBD_popup'}")));
+		Assert.Equal(BonusDef.EBDType.EBD_invalid, BonusDef.Parse(Json("{'type':'EBD_popup'}")).GetSubType());
 	}
 
 	[Fact]

@@ -59,6 +59,16 @@ public class PiecesTests : HostTest
 		Assert.Equal(new[] { coinFrames[2], coinFrames[1], coinFrames[1], coinFrames[1] }, frames);
 		Assert.False(coin.anim.isPlaying);
 
+		// the database's base clip at the game's 30 frames a second: each frame in turn, one frame each
+		coin.anim.Play("base");
+		frames.Clear();
+		for (int i = 0; i < 6; i++)
+		{
+			Host.Step();
+			frames.Add(coin.curFrame);
+		}
+		Assert.Equal(new[] { coinFrames[1], coinFrames[2], coinFrames[0], coinFrames[1], coinFrames[2], coinFrames[0] }, frames);
+
 		var script = (ScriptableScript)Resources.Load("TextureDescription", typeof(ScriptableScript));
 		Assert.True(script.FindTexture("GLYPHX", out int index));
 		Assert.Equal("GLYPHX", script.textureDescriptionArray[index].TextureName);
@@ -299,6 +309,15 @@ public class PiecesTests : HostTest
 		Assert.Equal(new[] { "DENOM100" }, scene.denomButton.denomSprites.Where(s => s.Visible).Select(s => s.name));
 		Host.Tap(spin.gameObject);
 		Assert.Equal(new[] { "ButtonPressed(SpinButton)", "DenomPressed(100)", "ButtonPressed(SpinButton)" }, scene.listener.heard);
+
+		// a touch that slides off the button still releases it, so the next tap counts
+		Host.Touch(Camera.main.WorldToScreenPoint(spin.transform.position), TouchPhase.Began);
+		Host.Step();
+		Host.Touch(new Vector2(0, 150), TouchPhase.Ended);
+		Host.Step(2);
+		Assert.Equal(22, spin.GetComponent<SpriteGameObject>().curFrame);
+		Host.Tap(spin.gameObject);
+		Assert.Equal(5, scene.listener.heard.Count);
 	}
 
 	[Fact]
@@ -383,6 +402,11 @@ public class PiecesTests : HostTest
 		var textures = new TextureMgr(SpriteGameObject.GetSpriteDatabase().textureDescriptionArray);
 		Assert.Equal(new[] { Texture("COIN 1"), Texture("COIN 2"), Texture("COIN 10") }, textures.GetFrames("Coin 7"));
 		Assert.Equal(Texture("COIN 10"), textures.LookupIndex("coin 10"));
+		// a repeated name is skipped and each later name keeps its own index
+		Func<string, int, TextureDesc> desc = (name, width) => new TextureDesc { textureName = name, dimension = new Vector2(width, 24) };
+		var repeated = new TextureMgr(new[] { desc("SUN", 16), desc("SUN", 16), desc("RING", 48) });
+		Assert.Equal(2, repeated.LookupIndex("ring"));
+		Assert.Equal(48, repeated.GetWidth(repeated.LookupIndex("ring")));
 		Assert.ThrowsAny<ApplicationException>(() => textures.LookupIndex("dragon"));
 		Assert.Contains("[Error] ERROR - cannot find texture named <DRAGON>.", Host.Log);
 	}

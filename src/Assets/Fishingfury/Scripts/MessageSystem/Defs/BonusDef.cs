@@ -156,7 +156,14 @@ public class BonusDef : MessageDef
 		}
         if (ht.ContainsKey("type"))
         {
-            bdef.subType = (EBDType)Enum.Parse(typeof(EBDType), (string)ht["type"]);
+            try
+            {
+                bdef.subType = (EBDType)Enum.Parse(typeof(EBDType), (string)ht["type"]);
+            }
+            catch (Exception)
+            {
+                bdef.subType = EBDType.EBD_invalid;
+            }
             if (!Enum.IsDefined(typeof(EBDType), bdef.subType))
 				bdef.subType = EBDType.EBD_invalid;				
         }

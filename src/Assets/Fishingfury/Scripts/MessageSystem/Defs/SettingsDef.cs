@@ -77,7 +77,14 @@ public class SettingsDef : MessageDef
         }
         if (ht.ContainsKey("type"))
         {
-            sdef.subType = (ESDType)Enum.Parse(typeof(ESDType), (string)ht["type"]);
+            try
+            {
+                sdef.subType = (ESDType)Enum.Parse(typeof(ESDType), (string)ht["type"]);
+            }
+            catch (Exception)
+            {
+                sdef.subType = ESDType.ESD_invalid;
+            }
             if (!Enum.IsDefined(typeof(ESDType), sdef.subType))
                 sdef.subType = ESDType.ESD_invalid;				
         }
