@@ -89,10 +89,7 @@ public sealed partial class PiecesScene
 		Show("touch on the spin button, routed by IosTouches:");
 		Host.Tap(spinButton.gameObject);
 		Show("a touch that begins on the spin button and ends off it, at (0,150):");
-		Host.Touch(Camera.main.WorldToScreenPoint(spinButton.transform.position), TouchPhase.Began);
-		Host.Step();
-		Host.Touch(new Vector2(0, 150), TouchPhase.Ended);
-		Host.Step(2);
+		Host.Tap(spinButton.gameObject, new Vector2(0, 150));
 		Show("spin button frame " + spinButton.GetComponent<SpriteGameObject>().curFrame + " (released); the next touch on it:");
 		Host.Tap(spinButton.gameObject);
 		Show("touch on the denomination button:");

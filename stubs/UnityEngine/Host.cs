@@ -167,13 +167,14 @@ namespace UnityEngine
         public static void Touch(Vector2 screenPosition, TouchPhase phase) =>
             pendingTouches.Add(new Touch { fingerId = pendingTouches.Count, position = screenPosition, phase = phase });
 
-        /// <summary>A tap on the object as the main camera sees it: a touch begins on it, a frame, it ends, a frame.</summary>
-        public static void Tap(GameObject go)
+        /// <summary>A tap on the object as the main camera sees it: a touch begins on it, a frame, it ends (on the
+        /// object, or at endPosition when given), a frame.</summary>
+        public static void Tap(GameObject go, Vector2? endPosition = null)
         {
             Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
             Touch(p, TouchPhase.Began);
             Step();
-            Touch(p, TouchPhase.Ended);
+            Touch(endPosition ?? (Vector2)p, TouchPhase.Ended);
             Step();
         }
 

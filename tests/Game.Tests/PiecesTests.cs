@@ -50,24 +50,22 @@ public class PiecesTests : HostTest
 		coin.CreateAnimation(new[] { coinFrames[2], coinFrames[1] }, "flip", WrapMode.Once);
 		coin.anim["flip"].speed = 0.5f;
 		coin.anim.Play("flip");
-		var frames = new List<int>();
-		for (int i = 0; i < 4; i++)
+		List<int> FramesOver(int count)
 		{
-			Host.Step();
-			frames.Add(coin.curFrame);
+			var frames = new List<int>();
+			for (int i = 0; i < count; i++)
+			{
+				Host.Step();
+				frames.Add(coin.curFrame);
+			}
+			return frames;
 		}
-		Assert.Equal(new[] { coinFrames[2], coinFrames[1], coinFrames[1], coinFrames[1] }, frames);
+		Assert.Equal(new[] { coinFrames[2], coinFrames[1], coinFrames[1], coinFrames[1] }, FramesOver(4));
 		Assert.False(coin.anim.isPlaying);
 
 		// the database's base clip at the game's 30 frames a second: each frame in turn, one frame each
 		coin.anim.Play("base");
-		frames.Clear();
-		for (int i = 0; i < 6; i++)
-		{
-			Host.Step();
-			frames.Add(coin.curFrame);
-		}
-		Assert.Equal(new[] { coinFrames[1], coinFrames[2], coinFrames[0], coinFrames[1], coinFrames[2], coinFrames[0] }, frames);
+		Assert.Equal(new[] { coinFrames[1], coinFrames[2], coinFrames[0], coinFrames[1], coinFrames[2], coinFrames[0] }, FramesOver(6));
 
 		var script = (ScriptableScript)Resources.Load("TextureDescription", typeof(ScriptableScript));
 		Assert.True(script.FindTexture("GLYPHX", out int index));
@@ -311,10 +309,7 @@ public class PiecesTests : HostTest
 		Assert.Equal(new[] { "ButtonPressed(SpinButton)", "DenomPressed(100)", "ButtonPressed(SpinButton)" }, scene.listener.heard);
 
 		// a touch that slides off the button still releases it, so the next tap counts
-		Host.Touch(Camera.main.WorldToScreenPoint(spin.transform.position), TouchPhase.Began);
-		Host.Step();
-		Host.Touch(new Vector2(0, 150), TouchPhase.Ended);
-		Host.Step(2);
+		Host.Tap(spin.gameObject, new Vector2(0, 150));
 		Assert.Equal(22, spin.GetComponent<SpriteGameObject>().curFrame);
 		Host.Tap(spin.gameObject);
 		Assert.Equal(5, scene.listener.heard.Count);
