@@ -303,6 +303,7 @@ public class ProceduralCanvas : MonoBehaviour
 			if ( File.Exists( localFilePath ) )
 				
 			{
+				loaded = true;
 				yield return true;
 			}
 		
@@ -376,8 +377,19 @@ public class ProceduralCanvas : MonoBehaviour
 		
 		
 		yield return StartCoroutine( LoadJpgRoutine ( url, tex  ) );
+		if( !File.Exists( Application.persistentDataPath + "/" + Path.GetFileName( url ) ) )
+		{	//the background never loaded (LoadJpgRoutine caches what it loads): no menu to show
+			Debug.LogError( "Menu background not loaded: " + url );
+			ShowDialog( false );
+			yield break;
+		}
 		
 		Sprite bgSprite = 	Sprite.Create( tex, new Rect(0,0, tex.width, tex.height), Vector2.zero );
+		if( bgImage.sprite != null )
+		{	//the previous menu's background
+			Destroy( bgImage.sprite.texture );
+			Destroy( bgImage.sprite );
+		}
 		bgImage.sprite = bgSprite ;
 		bgImage.CalculateLayoutInputHorizontal() ;
 		bgImage.CalculateLayoutInputVertical();

@@ -101,6 +101,33 @@ public class MessageTests : HostTest, IDisposable
 	}
 
 	[Fact]
+	public void AMenuWhoseBackgroundNeverLoadsIsNotShown()
+	{
+		server.Messages = "{'ads':[{'name':'m','type':'EAD_inapp_menu','startdate':'2024-01-01','bgurl':'images/none.jpg','buttons':[{'name':'close'}]}]}".Replace('\'', '"');
+		MenuScene s = Open(false);
+		s.bank.DisplayInAppMenu();
+		Host.Run(60f);
+
+		Assert.False(s.canvas.DialogActive);
+		Assert.Empty(s.DialogButtons());
+		Assert.Contains("[Error] Menu background not loaded: " + server.Address + "/images/none.jpg", Host.Log);
+	}
+
+	[Fact]
+	public void CachingAnImageAlreadyCachedEndsAtOnce()
+	{
+		MenuScene s = Open();
+		Assert.True(Host.RunUntil(() => File.Exists(Path.Combine(dataPath, "inapp_menu.jpg")), 5f));
+		IEnumerator routine = s.canvas.LoadJpgToCacheRoutine(server.Address + "/images/inapp_menu.jpg");
+		int frames = 0;
+		while (routine.MoveNext())
+		{
+			frames++;
+		}
+		Assert.Equal(1, frames);
+	}
+
+	[Fact]
 	public void GameDataAndPurchasesArePostedAsJsonThatParsesBackToTheSameDefs()
 	{
 		MenuScene s = MenuScene.Build(server);
@@ -164,7 +191,7 @@ public class MessageTests : HostTest, IDisposable
 		BonusDef bonus = BonusDef.Parse(Json("{'name':'n','frequency':'daily','type':'EBD_wheel','caption':'c','amount':500,'multiplier':3,"
 			+ "'timestorun':2,'adreward':true,'amountlist':[10,'x',20],'bgurl':'b.jpg','loadtexture':true,'startdate':'2024-01-02'}"));
 
-		Assert.Equal("daily", bonus.GetName());
+		Assert.Equal(("n", "daily"), (bonus.GetName(), bonus.frequency));
 		Assert.Equal(MessageDef.EType.ET_bonus, bonus.GetType());
 		Assert.Equal(BonusDef.EBDType.EBD_wheel, bonus.GetSubType());
 		Assert.Equal(("c", 500L, 3L, 2, true, true), (bonus.caption, bonus.amount, bonus.multiplier, bonus.timestorun, bonus.adreward, bonus.loadtexture));
@@ -188,6 +215,14 @@ public class MessageTests : HostTest, IDisposable
 		Assert.Equal(30.0, settings.settings["maxbet"]);
 		Assert.Equal(new ArrayList { "slot" }, settings.settings["games"]);
 		Assert.Equal(SettingsDef.ESDType.ESD_invalid, SettingsDef.Parse(Json("{'type':'7'}")).GetSubType());
+	}
+
+	[Fact]
+	public void MessageDefParseTypeReadsAKnownTypeAndAnUnknownIsInvalid()
+	{
+		MessageDef def = new AdDef();
+		Assert.Equal(MessageDef.EType.ET_bonus, def.ParseType("ET_bonus"));
+		Assert.Equal(MessageDef.EType.ET_invalid, def.ParseType("ET_wheel"));
 	}
 
 	public new void Dispose()

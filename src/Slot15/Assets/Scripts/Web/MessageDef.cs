@@ -16,13 +16,13 @@ public class Vec2Def
 		if( hash.ContainsKey( "x" ) )
 		{
 			string x = (string)hash[ "x" ];
-			parsedVec.vec.x = float.Parse( x );
+			parsedVec.vec.x = float.Parse( x, System.Globalization.CultureInfo.InvariantCulture );
 		}
 
 		if( hash.ContainsKey( "y" ) )
 		{
 			string y = (string)hash[ "y" ];
-			parsedVec.vec.y = float.Parse( y );
+			parsedVec.vec.y = float.Parse( y, System.Globalization.CultureInfo.InvariantCulture );
 		}
 
 		return parsedVec;
@@ -354,7 +354,15 @@ public abstract class MessageDef : System.IComparable
 
 	public EType ParseType( string s )
 	{
-		EType type = (EType)Enum.Parse( typeof(EType), s );
+		EType type;
+		try
+		{
+			type = (EType)Enum.Parse( typeof(EType), s );
+		}
+		catch( Exception )
+		{
+			return EType.ET_invalid;
+		}
 		if( !Enum.IsDefined( typeof( EType ), type ))
 		{
 			return EType.ET_invalid;

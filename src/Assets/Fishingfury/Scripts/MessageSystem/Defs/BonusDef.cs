@@ -17,6 +17,7 @@ public class BonusDef : MessageDef
     public bool                 adreward;
     public int                  timestorun;
 	public string               name;
+	public string               frequency;
 	public EType				bType;
 	public EBDType				subType;
 	public string				caption;
@@ -148,7 +149,7 @@ public class BonusDef : MessageDef
         }
         if (ht.ContainsKey("frequency"))
         {
-            bdef.name = (string)ht["frequency"];
+            bdef.frequency = (string)ht["frequency"];
         } 
         if (ht.ContainsKey("multiplier"))
 		{
