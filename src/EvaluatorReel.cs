@@ -320,7 +320,7 @@ public struct SExpandInfo
                     // Add a true/false if this symbol would expand on the reel.
                     // Add the symbol that is being expanded
                     bool doesExpand = stripsShouldExpandList[reelIdx].Contains(currentStopsList[reelIdx])
-                        && reelIdx < maxMatchLen && reelIdx <= numReelsBet;
+                        && reelIdx < maxMatchLen && reelIdx < numReelsBet;
 
                     if (doesExpand)
                     {
@@ -678,6 +678,7 @@ public struct SExpandInfo
                 foreach (int posKey in posKeyList)
                 {
                     visibleSymbolDictList[dictIndx][posKey] = replaceSym;
+                    visibleSymbols[dictIndx][posKey - reelOffsetList[dictIndx].minOffset] = replaceSym;
                     retPosList.Add(new KeyValuePair<int,int>(dictIndx,posKey));
                 }
             }
@@ -686,6 +687,7 @@ public struct SExpandInfo
 
         if (replace)
         {
+            mmatchCache = BuildMatchCache();
             PerformEvaluationNew();
             CalcExpands();
         }
@@ -723,6 +725,7 @@ public struct SExpandInfo
                 if(rep <= reelOffsetList[idx].maxOffset)
                 {
                     visibleSymbolDictList[idx][rep] = sym;
+                    visibleSymbols[idx][rep - reelOffsetList[idx].minOffset] = sym;
                 }
             }
         }
@@ -736,6 +739,7 @@ public struct SExpandInfo
                 if(rep <= reelOffsetList[idx].maxOffset)
                 {
                     visibleSymbolDictList[idx][rep] = sym;
+                    visibleSymbols[idx][rep - reelOffsetList[idx].minOffset] = sym;
                 }
             }
         }

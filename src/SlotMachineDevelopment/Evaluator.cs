@@ -482,7 +482,7 @@ public partial class Evaluator
                 }
                 for (int i = 0; i < currentStopsList.Count; i++)
                 {
-                    bool paid = stripsShouldExpandList[i].Contains(currentStopsList[i]) && i < maxHand && i <= numReelsBet;
+                    bool paid = stripsShouldExpandList[i].Contains(currentStopsList[i]) && i < maxHand && i < numReelsBet;
                     if (paid)
                     {
                         Dictionary<int, ESymbols> symList = visibleSymbolDictList[i];
@@ -848,6 +848,7 @@ public partial class Evaluator
 
     void ReplaceSymbols()
     {
+        int reelIdx = 0;
         foreach (List<ESymbols> match in visibleSymbols)
         {
             for (int i = 0; (i < match.Count); i++)
@@ -856,8 +857,10 @@ public partial class Evaluator
                 if (symbolReplaceDict.ContainsKey(s))
                 {
                     match[i] = symbolReplaceDict[s];
+                    visibleSymbolDictList[reelIdx][reelOffsetList[reelIdx].minOffset + i] = match[i];
                 }
             }
+            reelIdx++;
         }
     }
 

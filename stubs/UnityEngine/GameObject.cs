@@ -153,18 +153,24 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault(c => !((Component)(object)c).destroyed);
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            var found = new List<T>();
+            CollectInChildren(found, includeInactive);
+            return found.FirstOrDefault();
+        }
         public T[] GetComponentsInChildren<T>()
         {
             var found = new List<T>();
-            CollectInChildren(found);
+            CollectInChildren(found, false);
             return found.ToArray();
         }
 
-        void CollectInChildren<T>(List<T> found)
+        void CollectInChildren<T>(List<T> found, bool includeInactive)
         {
-            if (!activeInHierarchy) return;
+            if (!includeInactive && !activeInHierarchy) return;
             found.AddRange(GetComponents<T>());
-            foreach (Transform child in m_transform.children) child.gameObject.CollectInChildren(found);
+            foreach (Transform child in m_transform.children) child.gameObject.CollectInChildren(found, includeInactive);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
@@ -200,6 +206,7 @@ namespace UnityEngine
         public T GetComponent<T>() => m_go.GetComponent<T>();
         public T[] GetComponents<T>() => m_go.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => m_go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>();
         public void SendMessage(string methodName, object value = null) => m_go.SendMessage(methodName, value);
 

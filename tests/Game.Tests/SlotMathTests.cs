@@ -146,6 +146,19 @@ public class SlotMathTests : HostTest
 	}
 
 	[Fact]
+	public void ASymbolSetToExpandIntoAnotherPaysAsThatSymbol()
+	{
+		Evaluator ev = LineEvaluator(new List<List<int>> { Middle }, new List<ScatterPay>(),
+			"KQJKQ",
+			"ABAQJ",
+			"QKQJJ");
+		ev.SetWildExpand(ESymbols.eSymH2, A);
+		ev.SetStopsAndBet(Stops, 1, 5, 1);
+
+		Assert.Equal(50, Assert.Single(ev.GetLinePayWins()).Pay.Pay);
+	}
+
+	[Fact]
 	public void ScatterCountsAreCappedAtMaxMatchLenAndTheWinForTheExactCountIsPaid()
 	{
 		var scatters = new List<ScatterPay>
@@ -185,6 +198,20 @@ public class SlotMathTests : HostTest
 		ScatterPayWin scatter = Assert.Single(evr.GetScatterPayWins());
 		Assert.Equal(new[] { 2, 3, 4 }, scatter.StripIndices);
 		Assert.Same(scatter, Assert.Single(evr.GetScatterPayWinsForAnticipation()));
+	}
+
+	[Fact]
+	public void SymbolsReplacedAfterTheSpinAreWhatTheWaysPay()
+	{
+		EvaluatorReel evr = WaysEvaluator(
+			"KQJKQ",
+			"ABAQJ",
+			"QKQJJ");
+		evr.SetStopsAndBet(Stops, 5, 1);
+		Assert.Empty(evr.GetGroupedPayWins());
+
+		Assert.Single(evr.ReplaceSymbols(ESymbols.eSymH2, W));
+		Assert.Equal(50, Assert.Single(evr.GetGroupedPayWins()).LinePayWinList[0].Pay.Pay);
 	}
 
 	[Fact]
@@ -233,6 +260,7 @@ public class SlotMathTests : HostTest
 			("4h 5d X 7s 8h", ECardHand.eHand_Straight),		("7h 7d 7c 2s Kh", ECardHand.eHand_ThreeOfKind),
 			("7h 7d X 2s Kh", ECardHand.eHand_ThreeOfKind),		("7h 7d 2c 2s Kh", ECardHand.eHand_TwoPair),
 			("7h 7d 2c 5s Kh", ECardHand.eHand_Pair),			("7h X 2c 5s Kh", ECardHand.eHand_Pair),
+			("Ah 2d 3c 4s 5h", ECardHand.eHand_Straight),		("As 2s 3s X 5s", ECardHand.eHand_StraightFlush),
 			("2h 5d 7c 9s Kh", ECardHand.eHand_NoMatch),
 		};
 		var drawn = new List<int>();

@@ -202,12 +202,13 @@ public class EvaluatorCard
 
     private bool IsStraight(Dictionary<ECardRank, List<SCard>> rankCardDict, Dictionary<ECardSuit, List<SCard>> suitCardDict, int jokerCount)
     {
-        for (ECardRank iRank = ECardRank.eCard_2; iRank <= ECardRank.eCard_10; ++iRank)
+        // The first run is A 2 3 4 5: the ace also plays low, just below the two.
+        for (ECardRank iRank = ECardRank.eCard_2 - 1; iRank <= ECardRank.eCard_10; ++iRank)
         {
             int count = 0;
             for (ECardRank iInnerRank = iRank; iInnerRank < (iRank + 5); ++iInnerRank)
             {
-                if (rankCardDict.ContainsKey(iInnerRank))
+                if (rankCardDict.ContainsKey(iInnerRank < ECardRank.eCard_2 ? ECardRank.eCard_A : iInnerRank))
                 {
                     count++;
                 }

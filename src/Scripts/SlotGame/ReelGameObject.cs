@@ -420,17 +420,20 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
         stopSource.volume = 0.27f;
         stopSource.clip = stopSound;
 
-        spinUpSource = gameObject.AddComponent<AudioSource>();
+        if ( spinUpSource == null )
+            spinUpSource = gameObject.AddComponent<AudioSource>();
         spinUpSource.playOnAwake = false;
         spinUpSource.volume = 0.55f;
         spinUpSource.clip = spinUpSound;
 
-        popSource = gameObject.AddComponent<AudioSource>();
+        if ( popSource == null )
+            popSource = gameObject.AddComponent<AudioSource>();
         popSource.playOnAwake = false;
         popSource.volume = 0.65f;
         popSource.clip = popSound;
 
-        symbolAnimSource = gameObject.AddComponent<AudioSource>();
+        if ( symbolAnimSource == null )
+            symbolAnimSource = gameObject.AddComponent<AudioSource>();
         symbolAnimSource.playOnAwake = false;
         symbolAnimSource.volume = 0.8f;
 
@@ -439,7 +442,8 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
             symbolAnimSource.clip = null;
         }
 
-        wildAnimSource = gameObject.AddComponent<AudioSource>();
+        if ( wildAnimSource == null )
+            wildAnimSource = gameObject.AddComponent<AudioSource>();
         wildAnimSource.playOnAwake = false;
         wildAnimSource.volume = 0.8f;
         if ( symbolAnimSounds != null && symbolAnimSounds.Count > 1 )
@@ -501,7 +505,7 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
             stopSymbolDict[ sgo.name ].Add( sgo );
             if ( sgo.gameObject.transform.GetChildCount() > 0 )
             {
-                ParticleSystem ps = sgo.gameObject.GetComponentInChildren<ParticleSystem>();
+                ParticleSystem ps = sgo.gameObject.GetComponentInChildren<ParticleSystem>( true );
                 ps.Stop();
             }
         }
@@ -1542,6 +1546,7 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
         // Input is the relative index... need to convert to real reel index...
         int reelCenterStop = GetReelCenterStop();
         int actualReelCenter = reelCenterStop - idx;
+        int stop = centerSym.StopIndex - idx;
 
         // Fetch anything that might have changed during the interim
         foreach ( WheelIndexStopIndex wisi in wheelSymbolQ )
@@ -1549,11 +1554,11 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
             // Matches the current visible wheel
             if ( wisi.WheelIndex == actualReelCenter )
             {
-                centerSym = wisi;
+                stop = wisi.StopIndex;
                 break;
             }
         }
-        return NormalizedStopIndex( centerSym.StopIndex );
+        return NormalizedStopIndex( stop );
     }
 
     #region Public Getters / Setters
