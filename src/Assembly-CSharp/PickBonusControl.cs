@@ -502,6 +502,10 @@ public class PickBonusControl : MonoBehaviour {
 					//check to see if this was the last to be picked
 					if(goPickArray.Length == goPickedList.Count)
 					{
+						if(pays.PayAmounts[pickedObjectIndex]!=-1)
+						{
+							totalCreditsWon+=pays.PayAmounts[pickedObjectIndex];
+						}
 						state = EGameState.EGS_BONUS_DONE_INIT;
 
 					}

@@ -246,7 +246,10 @@ public class PyrBoxTouched : MonoBehaviour
 	public void Reset()
 	{
 		fsm.SetCurrentState( initState );
-		Outcome.Reset();
+		if( Outcome != null )
+		{
+			Outcome.Reset();
+		}
 }
 	
 	public bool Done { get { return done;}}

@@ -71,6 +71,22 @@ public class BonusTests : HostTest
 	}
 
 	[Fact]
+	public void PickSimulationDrawsEachRowUntilItsCharacterOrTheWitch()
+	{
+		PickScene scene = PickScene.Build();
+		Host.Step(2);
+		scene.rng.SeedFromString("s");
+		// Characters worth 1, every other box 0 and no buckets: a game the witch did not end found all four characters.
+		Func<int, RandomMgr.SWeightedList> only = v => new RandomMgr.SWeightedList(new[] { new RandomMgr.SWeightValue(v, 1) });
+		RandomMgr.SWeightedList[] row = Enumerable.Range(0, 8).Select(i => only(i < 4 ? 0 : 1)).ToArray();
+		scene.pick.SetMath(new[] { row, row, row }, Enumerable.Range(0, 4).Select(i => only(1)).ToArray());
+		for (int game = 0; game < 200; game++)
+		{
+			Assert.Contains(scene.pick.SimGame(0, 5, 1, 3, false), new long[] { 0, 1, 2, 3, 12, 20, 40 });
+		}
+	}
+
+	[Fact]
 	public void WheelButtonSpinsTheCreditWheelToAPlaceHoldingTheDrawnValueThenTheMultiplierWheel()
 	{
 		Host.Seed(5);
@@ -127,6 +143,28 @@ public class BonusTests : HostTest
 	}
 
 	[Fact]
+	public void SimpleWheelStartedAsABonusSpinsToASpaceAndStops()
+	{
+		SimpleWheelScene scene = SimpleWheelScene.Build();
+		Host.Step(2);
+		scene.wheel.InitBonus(5, 1, 3);
+		scene.wheel.StartBonus(0);
+		Host.Step(2);
+		Host.Click(scene.spinButton.gameObject);
+		Assert.True(Host.RunUntil(() => scene.wheel.BonusDone(), 60f));
+	}
+
+	[Fact]
+	public void SimpleWheelSimulationPaysAWheelValueTimesTheBet()
+	{
+		SimpleWheelScene scene = SimpleWheelScene.Build();
+		Host.Step(2);
+		RandomMgr.SWeightedList values = new RandomMgr.SWeightedList(new[] { new RandomMgr.SWeightValue(25, 1), new RandomMgr.SWeightValue(500, 1) });
+		scene.wheel.SetMath(new[] { new[] { 10, 25, 500 }, new[] { 2 } }, new[] { values }, null);
+		Assert.Contains(scene.wheel.SimGame(100, 5, 2, 3), new[] { 150, 1100 });
+	}
+
+	[Fact]
 	public void PickControlPooperEndsThePickingRevealsTheRestGreyedAndRestartsTheBonus()
 	{
 		Host.Seed(4);
@@ -150,6 +188,21 @@ public class BonusTests : HostTest
 		Host.Run(0.5f);
 		scene.Pick(0);
 		Assert.Equal(touched + 1, Host.Log.Count(l => l.StartsWith("BonusItemTouched")));
+	}
+
+	[Fact]
+	public void PickControlBoardPickedToTheEndWithoutAPooperCountsTheLastAward()
+	{
+		Host.Seed(1);
+		PickControlScene scene = PickControlScene.Build();
+		scene.control.goPickArray = scene.picks.Take(3).ToArray();
+		Host.Run(0.5f);
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.False(scene.Pick(i));
+		}
+		Assert.True(Host.RunUntil(() => scene.control.gamesPlayed == 1, 5f));
+		Assert.Equal(450, scene.control.totalCreditsWon);
 	}
 
 	[Fact]

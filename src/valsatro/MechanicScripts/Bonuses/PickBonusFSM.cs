@@ -850,9 +850,9 @@ public class PickBonusFSM : MonoBehaviour, IBonus, ICamera, IPick
 				pickList.Add(i);
 			}
 
-			for (int j = 0; (j < pickList.Count) && (poop == false); j++)
+			for (int j = 0; (pickList.Count > 0) && (poop == false); j++)
 			{
-				int pick = rng.GetRange(0, pickList.Count - 1);
+				int pick = pickList[rng.GetRange(0, pickList.Count - 1)];
 				pickList.Remove(pick);
 				
 				if (outcomeList[pick].OutcomeValue > 0)
@@ -1013,6 +1013,8 @@ public class PickBonusFSM : MonoBehaviour, IBonus, ICamera, IPick
 	{
 		int pmade;
 		bool me;
+		this.numScatters = numScatters - 3;
+		this.betPerLine = (int)betPerLine;
 		return SimGame(out pmade, out me);
 	}
 
@@ -1314,6 +1316,7 @@ public class PickBonusFSM : MonoBehaviour, IBonus, ICamera, IPick
 			t.soundMgr.StopSound("bonus_music_vb");
 			t.soundMgr.StopSound("base_music_vb");
 			t.playing = false;
+			t.bonusCompleted = true;
 		}
 
 		public override void DoBeforeLeaving(PickBonusFSM t)

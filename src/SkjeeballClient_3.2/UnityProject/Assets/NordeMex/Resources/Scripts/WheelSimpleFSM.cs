@@ -70,7 +70,7 @@ public class WheelSimpleFSM : MonoBehaviour , IWheel
 	private bool soundFadeAtEnd = true;
 
 	float[] awardAngles = null;		// same size as wheelSyms
-	int[] awardValues = null;		// uninialized for this game because we dont actually use the award text symbols.
+	int[] awardValues = null;		// wheelValues' credits x bet, set by SimGame: this game doesnt show the award text symbols.
 
 	bool autoPlay = false;
 
@@ -501,6 +501,11 @@ public class WheelSimpleFSM : MonoBehaviour , IWheel
 				}
 				stopIndex++;
 			}
+			if(stopIndex == t.wheelSyms.Length)
+			{
+				// No target on the wheel (StartBonus sets none): stop on any space.
+				stopIndex = UnityEngine.Random.Range(0, stopIndex);
+			}
 
 			float startVel = (t.spinTriggered)?(Mathf.Abs(t.spinTriggeredVel)):0;
 			Debug.Log("Stop is on " + stopIndex + " named: " + t.wheelSyms[stopIndex].ToString() );
@@ -769,6 +774,17 @@ public class WheelSimpleFSM : MonoBehaviour , IWheel
 		this.numScatters = numScatters - 3;
 		int credits = initialCredits;
 		this.betPerLine = betPerLine;
+		valueToStopIndexDict.Clear();
+		awardValues = new int[wheelValues[0].Length];
+		for(int i=0;i < awardValues.Length;i++)
+		{
+			awardValues[i] = wheelValues[0][i] * betPerLine;
+			if(!valueToStopIndexDict.ContainsKey(awardValues[i]))
+			{
+				valueToStopIndexDict[awardValues[i]] = new List<int>();
+			}
+			valueToStopIndexDict[awardValues[i]].Add(i);
+		}
 		int wheelVal = rng.ValueFromWeighted(wheelValWList[this.numScatters]) * betPerLine;
 
 		int numStops = valueToStopIndexDict[wheelVal].Count;
