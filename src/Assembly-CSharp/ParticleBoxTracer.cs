@@ -37,7 +37,7 @@ public class ParticleBoxTracer : MonoBehaviour {
 			particleSystem.Emit(1);
 			
 			t+=tDelta;
-			if(t>1.0f)
+			if(t>=1.0f)
 			{
 				t-=1.0f;
 			}

@@ -241,6 +241,7 @@ public class SpriteGameObject : MonoBehaviour, SpriteImageI
 				Animation destroyAnim = gameObject.GetComponent<Animation>();
 				DestroyImmediate(destroyAnim);
 				gameObject.AddComponent<Animation>();
+				resetAnimationClipArray = false;
 			}
 			if(gameObject.GetComponent<Animation>() == null)
 			{
@@ -323,7 +324,7 @@ public class SpriteGameObject : MonoBehaviour, SpriteImageI
 	
 	public void ChangeShader(Shader shader)
 	{
-		if(alternateMaterial == null)
+		if(alternateMaterial == null || alternateMaterial.shader != shader)
 		{
 			alternateMaterial = new Material(shader);
 		}

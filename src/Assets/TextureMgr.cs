@@ -87,7 +87,7 @@ public class TextureMgr
 		int lastIndexOfSpaceChar = name.LastIndexOf(' ');
 		if(lastIndexOfSpaceChar > 0)
 		{
-			bool isNumber = true;
+			bool isNumber = lastIndexOfSpaceChar < name.Length - 1;
 			for(int i = lastIndexOfSpaceChar+1; i < name.Length && isNumber; i++)
 			{
 				if(name[i] < '0' || name[i] > '9')

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Routes touches to the objects registered for touch events: a touch that begins on a registered object calls its
-/// down callback; when that touch (its fingerId) ends, wherever it ends, the same object's up callback is called, as
-/// Unity sends OnMouseUp to the object the press began on.
+/// down callback; when that touch (its fingerId) ends, wherever it ends, or is canceled, the same object's up callback
+/// is called, as Unity sends OnMouseUp to the object the press began on.
 /// </summary>
 public class IosTouches : MonoBehaviour {
 
@@ -32,7 +32,7 @@ public class IosTouches : MonoBehaviour {
 					pressed[ touch.fingerId ] = hit.collider.gameObject;
 					registered[ hit.collider.gameObject ].Key();
 				}
-			} else if( touch.phase == TouchPhase.Ended && pressed.TryGetValue( touch.fingerId, out go ) ) {
+			} else if( ( touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled ) && pressed.TryGetValue( touch.fingerId, out go ) ) {
 				pressed.Remove( touch.fingerId );
 				registered[ go ].Value();
 			}

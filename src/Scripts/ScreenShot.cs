@@ -16,7 +16,7 @@ public class ScreenShot : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		if (Input.GetKey("s")) {
+		if (Input.GetKeyDown("s")) {
 	        string capName = baseName + shot + ".png";
 	        Application.CaptureScreenshot( capName );
 			shot++;

@@ -108,7 +108,7 @@ public class SoundMgr : MonoBehaviour {
 			}
 			
 			timeStart -= Time.deltaTime;
-		    yield return new WaitForSeconds( 0.033333335f );
+		    yield return null;
 		}
 		
 		foreach( AudioSource audioS in audioSourceList ) {
@@ -239,13 +239,14 @@ public class SoundMgr : MonoBehaviour {
 				foreach( AudioSource ausio in activeList ) {
 					Debug.Log("audio <"+ ausio.clip.name + "> playing");
 				}
+				return;
 			}
 		}
 
 		SFadeDown args;
 		args.audioS = audioS;
-		args.fadeDownTime = timeOut;
-		args.fadeWait = fadeDown;
+		args.fadeDownTime = fadeDown;
+		args.fadeWait = timeOut;
 		args.volume = volume;
 		
 		StartCoroutine( "SpinFadeDownRoutine", args );
@@ -269,7 +270,7 @@ public class SoundMgr : MonoBehaviour {
 		yield return new WaitForSeconds( fadeInfo.fadeWait );
 		
 		if( !IsActive( fadeInfo.audioS )) {
-			yield return false;
+			yield break;
 		}
 		
 		do {
@@ -286,6 +287,9 @@ public class SoundMgr : MonoBehaviour {
 	// Called when something wants to play a audio clip for a time, then release the AudioSource back to the pool, so either the user
 	// cannot be in control when it stops, or it will stop at the end, etc....
 	public AudioClip PlayClipUnmanaged( AudioClip ac, bool loop = false, float volume = 1.0f, float pitch = 1.0f) {
+		if( unmanagedClipToSourceDict.ContainsKey( ac ) ) {
+			ReleaseUnmanaged( ac );
+		}
 		if( audioQ.Count > 0 ) {
 			AudioSource audioS = audioQ.Dequeue();
 			unmanagedClipToSourceDict[ac] = audioS;
@@ -324,6 +328,7 @@ public class SoundMgr : MonoBehaviour {
 		
 		audioS.Stop();
 		audioQ.Enqueue( audioS );
+		unmanagedClipToSourceDict.Remove( ac );
 	}
 	
 	public bool SoundPlaying( string name ) {

@@ -129,6 +129,7 @@ namespace UnityEngine
             {
                 InFrame = false;
                 Input.buttonDown = Input.buttonUp = false;
+                Input.keysDown.Clear();
                 foreach (Object o in toDestroy.ToList()) Object.DestroyImmediate(o);
                 toDestroy.Clear();
                 behaviours.RemoveAll(b => b.destroyed);
@@ -180,7 +181,7 @@ namespace UnityEngine
 
         public static void SetKey(string key, bool down)
         {
-            if (down) Input.keys.Add(key); else Input.keys.Remove(key);
+            if (down) { if (Input.keys.Add(key)) Input.keysDown.Add(key); } else Input.keys.Remove(key);
         }
 
         public static Vector3 MousePosition { get => Input.mousePosition; set => Input.mousePosition = value; }

@@ -51,12 +51,14 @@ namespace UnityEngine
     {
         internal static bool buttonDown, buttonUp, buttonHeld;
         internal static readonly HashSet<string> keys = new HashSet<string>();
+        internal static readonly HashSet<string> keysDown = new HashSet<string>();
         public static Vector3 mousePosition { get; internal set; }
         public static DeviceOrientation deviceOrientation { get; internal set; }
         public static bool GetMouseButtonDown(int button) => button == 0 && buttonDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && buttonUp;
         public static bool GetMouseButton(int button) => button == 0 && buttonHeld;
         public static bool GetKey(string name) => keys.Contains(name);
+        public static bool GetKeyDown(string name) => keysDown.Contains(name);
         internal static readonly List<Touch> touches = new List<Touch>();
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int index) => touches[index];
@@ -65,6 +67,7 @@ namespace UnityEngine
         {
             buttonDown = buttonUp = buttonHeld = false;
             keys.Clear();
+            keysDown.Clear();
             touches.Clear();
             mousePosition = Vector3.zero;
             deviceOrientation = DeviceOrientation.Unknown;

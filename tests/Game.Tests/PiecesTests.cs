@@ -74,6 +74,25 @@ public class PiecesTests : HostTest
 	}
 
 	[Fact]
+	public void GroupedAnimationsKeepEachRootOnceAndEveryTextureIsPacked()
+	{
+		Func<string, int, AnimDesc> desc = (name, frame) => new AnimDesc(name, new[] { frame }, new[] { Host.AnimationClip(name.ToLower(), 0.1f) });
+		var db = new SpriteDatabase { textureDescriptionArray = SpriteGameObject.GetSpriteDatabase().textureDescriptionArray,
+			animDescriptionArray = new[] { desc("HERO_IDLE", 0), desc("HERO_WIN", 1), desc("HERO_LOSE", 2), desc("COIN", 3) } };
+		Assert.Equal(new[] { 3, 1 }, db.GetAnimDescRootSet().Select(set => set.Count));
+
+		var hero = new GameObject("hero").AddComponent<SpriteGameObject>();
+		hero.spriteDatabase = db;
+		hero.imageName = "HERO_IDLE";
+		hero.groupAnimations = true;
+		hero.ReInit(true);
+		Assert.Equal(new[] { "hero_idle", "hero_win", "hero_lose" }, hero.anim.Cast<AnimationState>().Select(s => s.name));
+
+		var sun = new TextureDesc { textureName = "SUN", dimension = new Vector2(16, 16), texture = new Texture2D(16, 16) };
+		Assert.Single(new SpriteDatabase { textureDescriptionArray = new[] { sun } }.AtlasTextures()[TextureFormat.RGBA32]);
+	}
+
+	[Fact]
 	public void AnimatedTexture2DCyclesTheRenderersTextureThroughTheMngFramesAtItsRate()
 	{
 		Assert.Equal(10, scene.spinner._FramesPerSecond);
@@ -198,6 +217,8 @@ public class PiecesTests : HostTest
 		scene.transition.DoTransition();
 		Assert.True(Host.RunUntil(() => !scene.transition.Playing, 2.2f));
 		Assert.InRange(obscured, 1f, 1.05f);
+		Assert.False(scene.transition.transitionObject.activeSelf);
+		Assert.False(scene.transition.GetComponent<Camera>().enabled);
 
 		scene.dialogs.DoDialog("Bonus round!", Vector3.zero, 2f);
 		scene.dialogs.DoDialog("5 free spins", Vector3.zero, 1f);
@@ -381,12 +402,18 @@ public class PiecesTests : HostTest
 		scene.tally.SetDesiredScore(5, 1f);
 		Host.Step();
 		Assert.Equal(5, scene.tally.curScore);
+		// a tap on the tally tells its listeners once and keeps the score
+		scene.tally.AddListener(scene.listener.gameObject);
+		Host.Click(scene.tally.gameObject);
+		Assert.Equal(5, scene.tally.curScore);
+		Assert.Equal(new[] { "Tallyed(5)" }, scene.listener.heard);
 	}
 
 	[Fact]
 	public void FontWidthsAddUpWithScaleSpacingAndSpaces()
 	{
 		Assert.Equal("'1'@-90,60 'X'@-10,60", PiecesScene.Layout(scene.font.CreateString("1X", 2f)));
+		Assert.Equal("'5'@-20,30", PiecesScene.Layout(scene.font.CreateNum(-5)));
 		Assert.Equal(44, scene.goFont.GetCharWidth('7'));
 		Assert.Equal("'7'@-32,30 ' '@0,30 '7'@32,30", PiecesScene.Layout(scene.goFont.CreateString("7 7")));
 	}
@@ -442,5 +469,12 @@ public class PiecesTests : HostTest
 			scene.soundMgr.PlaySound("coin2");
 		}
 		Assert.Single(Host.Log, "[Warning] Ran out of audio sources!");
+
+		// a fade-down play with every source busy plays nothing and fades nothing
+		scene.soundMgr.PlaySound("coin2");
+		AudioClip spin = Host.AudioClip("spin", 5f);
+		scene.soundMgr.PlayOrResetClipWaitAndFadeDown(new[] { spin }, 1f, 1f, 0.5f, 0.5f);
+		Host.Step();
+		Assert.DoesNotContain(scene.soundMgr.GetComponents<AudioSource>(), s => s.clip == spin);
 	}
 }

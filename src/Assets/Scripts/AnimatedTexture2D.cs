@@ -22,6 +22,7 @@ public class AnimatedTexture2D : MonoBehaviour {
 	public void Start () {
 		if (_File == null) {
 			Debug.LogError("Animation Resource not found");
+			return;
 		}
 		mAnimFormat = GetAnimFormat(_File.name);
 		if (mAnimFormat == ANIM_FORMAT.MNG) {
@@ -44,7 +45,7 @@ public class AnimatedTexture2D : MonoBehaviour {
 	}
 
 	public void Update () {
-		if (GetComponent<Renderer>() != null) {
+		if (GetComponent<Renderer>() != null && mFrames != null && mFrames.Count > 0) {
 			int index = (int)(Time.time*_FramesPerSecond) % mFrames.Count;
 			GetComponent<Renderer>().material.mainTexture = mFrames[index];
 		}

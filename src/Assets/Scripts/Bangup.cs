@@ -226,6 +226,10 @@ public class Bangup : MonoBehaviour {
 				} else {
 					textM.characterSize = baseFontCharSize*percent;
 				}
+			} else if (tm != null) {
+				tm.fontSize = (int)baseFontCharSize;
+			} else {
+				textM.characterSize = baseFontCharSize;
 			}
 		}	
 		

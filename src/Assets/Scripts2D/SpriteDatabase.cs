@@ -141,6 +141,8 @@ public class SpriteDatabase : ScriptableObject
 		
 		for (int i = 0; i < animDescriptionArray.Length; i++)
 		{
+			if (used[i])
+				continue;
 			List<AnimDesc> animD = new List<AnimDesc>();
 			animD.Add(animDescriptionArray[i]);
 			used[i] = true;
@@ -312,7 +314,7 @@ public class SpriteDatabase : ScriptableObject
 		if (DECREMENT_STEP <= 0)
 			DECREMENT_STEP = 1;
 		
-		for (int i = endIndex-1; i > 0; i-=DECREMENT_STEP)
+		for (int i = endIndex; i > 0; i-=DECREMENT_STEP)
 		{
 			Debug.Log("i = "+ i + " Atlas " + atlas.name + " w/h = " + atlas.width + "," + atlas.height);
 			if (PackFits(texDList, atlas, padding, i))

@@ -102,7 +102,7 @@ public class SummaryScreen : MonoBehaviour, ICamera
 		}
 		totalPlacementTransform.GetComponent<Animation>().Play();
 
-		yield return new WaitForSeconds(4f);
+		yield return new WaitForSeconds(timeout);
 		if (SummaryOverCB != null)
 			SummaryOverCB();
 		yield return new WaitForSeconds(0.5f);
@@ -113,7 +113,7 @@ public class SummaryScreen : MonoBehaviour, ICamera
 
 	private IEnumerator FSSummaryRoutine()
 	{
-		yield return new WaitForSeconds(3.0f);
+		yield return new WaitForSeconds(timeout);
 		if (SummaryOverCB != null)
 			SummaryOverCB();
 

@@ -99,7 +99,7 @@ public class CustomFont : MonoBehaviour {
 		int idx = c - unicodeZero;
 		int width = 0;
 		if ( numGlyphs.Length > 0 ) {
-			width = numGlyphs[idx].width;
+			width = glyphNameToObject[c].width;
 		} else {
 			width = (int)glyphNameToGODesc[c].width;
 		}
@@ -137,6 +137,9 @@ public class CustomFont : MonoBehaviour {
 		int height = 0;
 		List<SpriteGameObject> segs = new List<SpriteGameObject>();
 		foreach ( char character in str ) {
+			if ( !glyphNameToObject.ContainsKey( character ) ) {
+				continue;
+			}
 			width  += glyphNameToObject[character].width;
 			height += glyphNameToObject[character].height;
 			SpriteGameObject so = SpriteGameObject.CreateSpriteGameObject( glyphNameToObject[character].imageName, false );
@@ -151,7 +154,7 @@ public class CustomFont : MonoBehaviour {
 		switch( align ) {
 		case EFontAlign.efa_center:
 			float x = -( width / 2.0f );
-			float y = str.Length == 0 ? 0.0f : ((float)height / (float)str.Length) * 0.5f;
+			float y = segs.Count == 0 ? 0.0f : ((float)height / (float)segs.Count) * 0.5f;
 			x *= scaleVal.x;
 			y *= scaleVal.y;
 			foreach ( SpriteGameObject so in segs ) {
@@ -162,7 +165,7 @@ public class CustomFont : MonoBehaviour {
 			break;
 		case EFontAlign.efa_top_down:
 			// start at the top and walk down.
-			float x2 = -( segs[0].width / 2.0f );
+			float x2 = segs.Count == 0 ? 0.0f : -( segs[0].width / 2.0f );
 			float y2 = 0.0f;
 			x2 *= scaleVal.x;
 			foreach ( SpriteGameObject so in segs ) {
@@ -205,7 +208,7 @@ public class CustomFont : MonoBehaviour {
 		switch( align ) {
 		case EFontAlign.efa_center:
 			float x = -( width / 2.0f );
-			float y = str.Length == 0 ? 0.0f : ((float)height / (float)str.Length) * 0.5f;
+			float y = gos.Count == 0 ? 0.0f : ((float)height / (float)gos.Count) * 0.5f;
 			int idx = 0;
 			foreach ( GameObject go in gos ) {
 				go.transform.localPosition = new Vector3( x + widths[idx] * 0.5f, y, 0.0f );

@@ -64,6 +64,11 @@ public class DialogPopupMgr : MonoBehaviour {
 	IEnumerator ManageDialogRoutine() {
 		while ( true ) {
 			yield return new WaitForSeconds( 0.25f );
+			foreach ( DialogPopup old in dialogStack ) {
+				if ( Time.time > old.timeToKill ) {
+					old.Destroy();
+				}
+			}
 			while ( dialogStack.Count > 0 && Time.time > dialogStack.Peek().timeToKill ) {
 				DialogPopup dp = dialogStack.Pop();
 				dp.Destroy();

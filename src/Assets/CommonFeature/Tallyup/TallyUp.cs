@@ -108,7 +108,7 @@ public class TallyUp : MonoBehaviour
     	desiredScore = newAmount;
     	curScoreF = curScore;
     	float newUnitsPerSecond = unitsPerSecond;
-		if (numSeconds > 0)
+		if (numSeconds > 0 && this.desiredScore > this.curScore)
 		{
 			newUnitsPerSecond = ((float)(this.desiredScore - this.curScore)) / numSeconds;
 		}
@@ -193,6 +193,10 @@ public class TallyUp : MonoBehaviour
 					newscale = 0.5f;
 				tm.characterSize = baseFontCharSize * newscale;
 			}
+			else
+			{
+				tm.characterSize = baseFontCharSize;
+			}
 		}
 	}
 
@@ -200,6 +204,5 @@ public class TallyUp : MonoBehaviour
 	{
 		changed = true;
 		EndTallyup();
-		NotifyListeners();
 	}
 }

@@ -85,11 +85,8 @@ public class TransitionMgr : MonoBehaviour
 	
 	void Show(bool vis)
 	{
-		if( vis )
-		{
-			transitionObject.SetActive(vis);
-			transCam.enabled = vis;
-		}
+		transitionObject.SetActive(vis);
+		transCam.enabled = vis;
 	}
 	
 	#endregion
