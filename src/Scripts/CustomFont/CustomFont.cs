@@ -35,7 +35,6 @@ public class CustomFont : MonoBehaviour {
 	public string[] glyphMap;
 	private Dictionary<char,SpriteGameObject> glyphNameToObject = new Dictionary<char, SpriteGameObject>();
 	private Dictionary<char,SGlyphGoDesc>     glyphNameToGODesc = new Dictionary<char, SGlyphGoDesc>();
-	private int unicodeZero;	// unicode value for '0'
 
 	public int glyphGoHeight;
 	public float spaceWidth;
@@ -53,8 +52,6 @@ public class CustomFont : MonoBehaviour {
 
 	private void Init() {
 		// setup our glyph to GO table and hide the default glyphs
-		string keyStr = string.Format( "{0:d}", 0 );
-		unicodeZero = (int)keyStr[0];
 
 		// hook up the sprite images.
 		for ( int i = 0; i < numGlyphs.Length; i++ ) {
@@ -96,7 +93,6 @@ public class CustomFont : MonoBehaviour {
 	}
 
 	public int GetCharWidth( char c ) {
-		int idx = c - unicodeZero;
 		int width = 0;
 		if ( numGlyphs.Length > 0 ) {
 			width = glyphNameToObject[c].width;
