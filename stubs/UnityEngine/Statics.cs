@@ -25,7 +25,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string dataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")
+        static string persistentPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")
             ?? Path.Combine(Path.GetTempPath(), "Assembly-CSharp-persistent");
 
         public static bool isEditor { get; internal set; }
@@ -33,8 +33,8 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath
         {
-            get { Directory.CreateDirectory(dataPath); return dataPath; }
-            internal set => dataPath = value;
+            get { Directory.CreateDirectory(persistentPath); return persistentPath; }
+            internal set => persistentPath = value;
         }
         public static void OpenURL(string url)
         {
