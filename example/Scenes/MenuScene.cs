@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Scene "menu" (job 15 and the purchases of job 14): Banking with its buttons, MenuScreen, CALRERAPump pointed at the
+// Scene "menu" and its purchases: Banking with its buttons, MenuScreen, CALRERAPump pointed at the
 // game's server stand-in that the host starts (stubs/GameServer), and ProceduralCanvas, which shows the in-app menu.
 public sealed class MenuScene
 {
