@@ -123,8 +123,7 @@ public class BonusDef : MessageDef
         }
         if (ht.ContainsKey("timestorun"))
         {
-            int      time   = (int)(double)ht["timestorun"];
-            bdef.timestorun = time;
+            bdef.timestorun = (int)(double)ht["timestorun"];
         }
 
         if (ht.ContainsKey("caption"))
@@ -142,8 +141,7 @@ public class BonusDef : MessageDef
             {
                 if (al[i].GetType() == typeof(double))
                 {
-                    long amo=(long)(double)al[i];
-                    bdef.amountList.Add(amo);
+                    bdef.amountList.Add((long)(double)al[i]);
                 }
             }
         }
