@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-// Scene "freespins" (job 3): the slot scene with WitchFreeSpinFSM as its free-spin bonus game (ConfigMath.bonusGame),
+// Scene "freespins": the slot scene with WitchFreeSpinFSM as its free-spin bonus game (ConfigMath.bonusGame),
 // beside it its wheel (WheelSimpleFSM), five buckets (BucketController), the steam and bucket-magic particles and the
 // free-spin banner whose Animation plays on a retrigger.
 public sealed class FreeSpinsScene

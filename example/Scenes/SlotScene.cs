@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Scene "slot" (jobs 2 and 14): the base game ReelControlFSM with its five reels and ConfigMath, RandomMgr, SoundMgr,
+// Scene "slot": the base game ReelControlFSM with its five reels and ConfigMath, RandomMgr, SoundMgr,
 // Banking with its buttons and meters, MenuScreen, CALRERAGameCenter, CALRERAPump, the tornado and the achievements.
 public sealed class SlotScene
 {
