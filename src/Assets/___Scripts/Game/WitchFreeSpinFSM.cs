@@ -187,8 +187,8 @@ public class WitchFreeSpinFSM : ReelControlFSM
 		BonusCreditAward bonusAward = new BonusCreditAward();
 		
 		EmptyState emptyState = new EmptyState();
-		WaitState quarterSecondWait = new WaitState(0.5f);
-		WaitState oneSecWait = new WaitState(1.5f);
+		WaitState halfSecondWait = new WaitState(0.5f);
+		WaitState oneAndHalfSecWait = new WaitState(1.5f);
 		
 		WitchEvalState witchEvalState = new WitchEvalState();
 		
@@ -196,7 +196,7 @@ public class WitchFreeSpinFSM : ReelControlFSM
 		EmptyState es = new EmptyState();
 		ShowNumFreeSpins showFreeSpins = new ShowNumFreeSpins();
 		AddFreeSpinState afss = new AddFreeSpinState();
-		WaitState fiveSecWait = new WaitState(2.0f);
+		WaitState twoSecWait = new WaitState(2.0f);
 		AwardFreeSpinsState awardFreeSpinsState = new AwardFreeSpinsState();
 		ClearLockReelState clearLockReelState = new ClearLockReelState();
 		
@@ -210,14 +210,14 @@ public class WitchFreeSpinFSM : ReelControlFSM
 		fsm.AddState(cycleResultsState);
 		fsm.AddState(showFreeSpins);
 		
-		fsm.AddState(quarterSecondWait);
+		fsm.AddState(halfSecondWait);
 		
 		fsm.AddState(bonusAward);
 		fsm.AddState(emptyState);
 		fsm.AddState(afss);
-		fsm.AddState(fiveSecWait);
+		fsm.AddState(twoSecWait);
 		fsm.AddState(es);
-		fsm.AddState(oneSecWait);
+		fsm.AddState(oneAndHalfSecWait);
 		fsm.AddState(witchEvalState);
 		fsm.AddState(awardFreeSpinsState);
 		
@@ -249,10 +249,10 @@ public class WitchFreeSpinFSM : ReelControlFSM
 		clearLockReelState.AddTransition(AlwaysTransition, readyState);
 		
 		awardFreeSpinsState.AddTransition(TimerWaitTransition, evalState);
-		oneSecWait.AddTransition(TimerWaitTransition, readyState);
+		oneAndHalfSecWait.AddTransition(TimerWaitTransition, readyState);
 		
 		witchEvalState.AddTransition(CreditWinTransition, cycleResultsState);
-		witchEvalState.AddTransition(NoWinWitchFSTransition, oneSecWait);
+		witchEvalState.AddTransition(NoWinWitchFSTransition, oneAndHalfSecWait);
 			
 		cycleResultsState.AddTransition(CycleWaitTransition, readyState);
 
