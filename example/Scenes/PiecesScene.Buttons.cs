@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 
-// Scene "pieces", buttons (job 21) and device and editor helpers (job 22): a push button, a toggle button, a
+// Scene "pieces", buttons and device and editor helpers: a push button, a toggle button, a
 // denomination button, touches routed by IosTouches; AmazonOrientation, ScreenShot, the gizmos and GUI of
 // Camera2DWindow and SampleInfo, testCode's material dump.
 public sealed partial class PiecesScene
@@ -59,7 +59,7 @@ public sealed partial class PiecesScene
 
 	public void Buttons()
 	{
-		Show("-- buttons (job 21)");
+		Show("-- buttons");
 		spinButton.AddListener(listener.gameObject);
 		autoButton.AddListener(listener.gameObject);
 		denomButton.AddListener(listener.gameObject);
@@ -98,7 +98,7 @@ public sealed partial class PiecesScene
 
 	public void Device()
 	{
-		Show("-- device and editor helpers (job 22)");
+		Show("-- device and editor helpers");
 		Show("device " + SystemInfo.deviceModel + ": AmazonOrientation active " + amazon.gameObject.activeSelf);
 		foreach (DeviceOrientation held in new[] { DeviceOrientation.LandscapeLeft, DeviceOrientation.LandscapeRight })
 		{

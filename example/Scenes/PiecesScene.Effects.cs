@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-// Scene "pieces", effects (job 20): the tornado over five reel stops with its rainbow shader globals, the water
+// Scene "pieces", effects: the tornado over five reel stops with its rainbow shader globals, the water
 // bucket, a sprite moving to its destination, a particle tracer around a box.
 public sealed partial class PiecesScene
 {
@@ -68,7 +68,7 @@ public sealed partial class PiecesScene
 
 	public void Effects()
 	{
-		Show("-- effects (job 20)");
+		Show("-- effects");
 		var reached = new List<int>();
 		tornado.reachedStopCB = stop =>
 		{

@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 
-// Scene "pieces", fonts (job 17) and meters (job 18): a CustomFont of glyph sprites, one of glyph GameObjects, a
+// Scene "pieces", fonts and meters: a CustomFont of glyph sprites, one of glyph GameObjects, a
 // DeluxFont text; a credits Bangup, a TallyUp, a BonusTally.
 public sealed partial class PiecesScene
 {
@@ -81,7 +81,7 @@ public sealed partial class PiecesScene
 
 	public void Fonts()
 	{
-		Show("-- fonts (job 17)");
+		Show("-- fonts");
 		GameObject number = font.CreateNum(120);
 		Show("CustomFont sprites, CreateNum(120) centred: " + Layout(number));
 		GameObject down = font.CreateString("42", 1f, CustomFont.EFontAlign.efa_top_down);
@@ -105,7 +105,7 @@ public sealed partial class PiecesScene
 
 	public void Meters()
 	{
-		Show("-- meters (job 18)");
+		Show("-- meters");
 		TextMesh meter = credits.GetComponent<TextMesh>();
 		credits.SetCurrentCredits(0);
 		credits.SetDesiredCredits(250);

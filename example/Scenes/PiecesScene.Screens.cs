@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 
-// Scene "pieces", sounds (job 19) and screens (job 20): the SoundMgr's pool; the title screen, summary screen,
+// Scene "pieces", sounds and screens: the SoundMgr's pool; the title screen, summary screen,
 // transition, dialog popups, server credit award, retrigger banners and achievements.
 public sealed partial class PiecesScene
 {
@@ -128,7 +128,7 @@ public sealed partial class PiecesScene
 
 	public void Sounds()
 	{
-		Show("-- sounds (job 19)");
+		Show("-- sounds");
 		Show("SoundMgr pool: " + soundMgr.GetComponents<AudioSource>().Length + " audio sources");
 		soundMgr.PlaySound("win");
 		soundMgr.PlaySoundOnce("music", true, 0.8f);
@@ -164,7 +164,7 @@ public sealed partial class PiecesScene
 
 	public void Screens()
 	{
-		Show("-- screens (job 20)");
+		Show("-- screens");
 		Show("TitleScreen visible " + title.TitleScreenVisible() + ", " + title.animClip.name + " playing " + title.animComp.IsPlaying(title.animClip.name));
 		Host.RunUntil(() => !title.gameObject.activeSelf, 6f);
 		Show("TitleScreen hid itself at t=" + F(Time.time) + ": visible " + title.TitleScreenVisible() + ", pre-warm camera " + title.camPreWarms[0].enabled);

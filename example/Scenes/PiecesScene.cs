@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-// Scene "pieces" (jobs 16-22): the presentation pieces, each built as its Unity scene holds it and called as a game
-// calls it. This part: the camera, the SoundMgr, the games' listener, sprites and textures (job 16); the other parts
+// Scene "pieces": the presentation pieces, each built as its Unity scene holds it and called as a game
+// calls it. This part: the camera, the SoundMgr, the games' listener, sprites and textures; the other parts
 // hold fonts and meters, sounds, screens and effects, buttons and device helpers.
 public sealed partial class PiecesScene
 {
@@ -93,7 +93,7 @@ public sealed partial class PiecesScene
 
 	public void Sprites()
 	{
-		Show("-- sprites (job 16)");
+		Show("-- sprites");
 		Show("sprite " + coin.name + ": " + coin.width + "x" + coin.height + ", frames " + string.Join(",", coin.animDesc[0].frameIndexes) +
 			", showing " + coin.curFrame + ", clips " + string.Join(",", coin.anim.Cast<AnimationState>().Select(s => s.name)));
 		foreach (SpriteGameObject.ESpriteImageOriginFlags flag in new[] { SpriteGameObject.ESpriteImageOriginFlags.ESIOF_UpperLeft,

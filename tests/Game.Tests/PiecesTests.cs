@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 16-22 through the scene "pieces": one test per piece group, then the rules they rest on.
+// The presentation pieces through the scene "pieces": one test per piece group, then the rules they rest on.
 public class PiecesTests : HostTest
 {
 	readonly PiecesScene scene;
