@@ -41,7 +41,7 @@ public class AnimatedTexture2D : MonoBehaviour {
 			tex.LoadImage(ms.GetBuffer());
 			mFrames.Add(tex);
 		}
-		_FramesPerSecond = (int)mLoader.FramesPerSecond;
+		_FramesPerSecond = mLoader.FramesPerSecond;
 	}
 
 	public void Update () {

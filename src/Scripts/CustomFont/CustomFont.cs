@@ -204,7 +204,7 @@ public class CustomFont : MonoBehaviour {
 		switch( align ) {
 		case EFontAlign.efa_center:
 			float x = -( width / 2.0f );
-			float y = gos.Count == 0 ? 0.0f : ((float)height / (float)gos.Count) * 0.5f;
+			float y = gos.Count == 0 ? 0.0f : (height / (float)gos.Count) * 0.5f;
 			int idx = 0;
 			foreach ( GameObject go in gos ) {
 				go.transform.localPosition = new Vector3( x + widths[idx] * 0.5f, y, 0.0f );
