@@ -52,8 +52,7 @@ public class SpriteGameObject : MonoBehaviour, SpriteImageI
 	{
 		get
 		{
-			Vector3 transPos = Vector3.Scale(gameObject.transform.localPosition, new Vector3(1,-1,1));
-			return transPos;
+			return Vector3.Scale(gameObject.transform.localPosition, new Vector3(1,-1,1));
 		}
 		set
 		{
@@ -178,8 +177,7 @@ public class SpriteGameObject : MonoBehaviour, SpriteImageI
 			}
 		}
 		sgo.gameObject.GetComponent<Renderer>().sharedMaterial = null;
-		GameObject go = sgo.gameObject;
-		GameObject.DestroyImmediate(go);
+		GameObject.DestroyImmediate(sgo.gameObject);
 	}
 	
 	public static SpriteGameObject CreateSpriteGameObject(string name, bool groupAnims = true)
@@ -238,8 +236,7 @@ public class SpriteGameObject : MonoBehaviour, SpriteImageI
 			// in two methods. This next if-else block fixes this Unity system bug.
 			if(resetAnimationClipArray && gameObject.GetComponent<Animation>()!=null)
 			{
-				Animation destroyAnim = gameObject.GetComponent<Animation>();
-				DestroyImmediate(destroyAnim);
+				DestroyImmediate(gameObject.GetComponent<Animation>());
 				gameObject.AddComponent<Animation>();
 				resetAnimationClipArray = false;
 			}

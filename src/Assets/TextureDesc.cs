@@ -26,8 +26,7 @@ public class TextureDesc : IComparable<TextureDesc>
 
 	public TextureDesc ShallowCopy()
 	{
-		TextureDesc td = this.MemberwiseClone () as TextureDesc;
-		return td;
+		return this.MemberwiseClone () as TextureDesc;
 	}
 
 	// Sorts from greatest to least

@@ -17,9 +17,7 @@ public class SoundMgr : MonoBehaviour {
 	}
 	
 	public static SoundMgr FindMgr() {
-		SoundMgr sndMgr = FindObjectOfType(typeof(SoundMgr)) as SoundMgr;
-		
-		return sndMgr;
+		return FindObjectOfType(typeof(SoundMgr)) as SoundMgr;
 	}
 	
 	public AudioClip[] sounds;
@@ -229,8 +227,7 @@ public class SoundMgr : MonoBehaviour {
 				activeList.Add( audioS );
 				audioS.loop = true;
 				continuousMusicIndex = (continuousMusicIndex + 1) % acs.Length;
-				AudioClip ac = acs[continuousMusicIndex];
-				audioS.clip = ac;
+				audioS.clip = acs[continuousMusicIndex];
 				audioS.volume = volume;
 				audioS.pitch = pitch;
 				audioS.Play();

@@ -84,8 +84,7 @@ public class Bangup : MonoBehaviour {
 	
 	
 	void SetCredits(long score) {
-		string textCredits = score.ToString();
-		SetCredits(textCredits);
+		SetCredits(score.ToString());
 	}
 	
 	public bool Visible {
@@ -110,8 +109,7 @@ public class Bangup : MonoBehaviour {
 			base_ = base_.parent;
 		}
 		GameObject root = base_.gameObject;
-		Camera camera = root.GetComponentInChildren<Camera>();
-		return camera;
+		return root.GetComponentInChildren<Camera>();
 	}
 	
 	

@@ -12,8 +12,7 @@ public class TitleScreen : MonoBehaviour
     public Camera[] camPreWarms;
 	public static TitleScreen FindMgr()
 	{
-		TitleScreen titleScreen = FindObjectOfType(typeof(TitleScreen)) as TitleScreen;
-		return titleScreen;
+		return FindObjectOfType(typeof(TitleScreen)) as TitleScreen;
 	}
 
 	public bool TitleScreenVisible()

@@ -70,8 +70,7 @@ public class DialogPopupMgr : MonoBehaviour {
 				}
 			}
 			while ( dialogStack.Count > 0 && Time.time > dialogStack.Peek().timeToKill ) {
-				DialogPopup dp = dialogStack.Pop();
-				dp.Destroy();
+				dialogStack.Pop().Destroy();
 			}
 			if ( dialogStack.Count == 0 ) {
 				break;
