@@ -67,8 +67,8 @@ public class SummaryScreen : MonoBehaviour, ICamera
 
 		int totalLength = total.ToString().Length;
 		float totalWidth = totalLength * cf.GetCharWidth("0"[0]) * 1.5f;
-		float maxChars = 1020f;
-		float totalScaleFactor = Mathf.Min(1.0f, maxChars / totalWidth);
+		float maxWidth = 1020f;
+		float totalScaleFactor = Mathf.Min(1.0f, maxWidth / totalWidth);
 		
 		totalGO = cf.CreateNum(total, false, 1.5f * totalScaleFactor, CustomFont.EFontAlign.efa_center);
 		totalPlacementTransform.localScale = Vector3.one;

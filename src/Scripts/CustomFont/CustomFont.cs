@@ -188,16 +188,16 @@ public class CustomFont : MonoBehaviour {
 				width  += currWidth;
 				height += glyphGoHeight;
 				GameObject go = glyphNameToGODesc[character].go;
-				GameObject go3 = go != null ? (GameObject)Instantiate( glyphNameToGODesc[character].go ) : new GameObject("space");
-				if ( go3.GetComponent<Renderer>() != null ) {
-					go3.GetComponent<Renderer>().enabled = true;
+				GameObject glyphGo = go != null ? (GameObject)Instantiate( glyphNameToGODesc[character].go ) : new GameObject("space");
+				if ( glyphGo.GetComponent<Renderer>() != null ) {
+					glyphGo.GetComponent<Renderer>().enabled = true;
 				}
-				go3.SetActive( true );
-				gos.Add( go3 );
-				go3.transform.parent = numGo.transform;
-				go3.transform.localPosition = Vector3.zero;
-				if ( altShader && go3.GetComponent<Renderer>() != null ) {
-					go3.GetComponent<Renderer>().material.shader = altShader;
+				glyphGo.SetActive( true );
+				gos.Add( glyphGo );
+				glyphGo.transform.parent = numGo.transform;
+				glyphGo.transform.localPosition = Vector3.zero;
+				if ( altShader && glyphGo.GetComponent<Renderer>() != null ) {
+					glyphGo.GetComponent<Renderer>().material.shader = altShader;
 				}
 			}
 		}
