@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-// Scene "pickcontrol" (job 9): PickBonusControl with its 25 pick objects (5 x 5), each with a TouchScript, a
+// Scene "pickcontrol": PickBonusControl with its 25 pick objects (5 x 5), each with a TouchScript, a
 // collider and the animations the scene's artists made for it (intro, reveal, pooper and their greyed frames).
 public sealed class PickControlScene
 {

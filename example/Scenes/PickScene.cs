@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-// Scene "pick" (job 8): PickBonusFSM with its five gem places a row and four final places, the gem and award
+// Scene "pick": PickBonusFSM with its five gem places a row and four final places, the gem and award
 // prefabs, the road, wizard and character sprites, its camera rig (CameraAnimController), the win meter, the
 // CustomFont awards are written in, a SoundMgr, a RandomMgr and ConfigMath (which gives the bonus its row values).
 // The base game hands the bonus on through IBonus: Run does the same.

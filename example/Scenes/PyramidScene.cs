@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-// Scene "pyramid" (job 13): a row of three pyramid boxes (PyrBoxTouched) with their two doors (PyrDoorTouched),
+// Scene "pyramid": a row of three pyramid boxes (PyrBoxTouched) with their two doors (PyrDoorTouched),
 // the "attach" node their award is pushed out on, an OutcomeFSM per box and the CustomFont awards are written in.
 // The pyramid game that deals the boxes is not in src/: Run calls the boxes as it would.
 public sealed class PyramidScene

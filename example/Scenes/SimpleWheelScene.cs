@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-// Scene "simplewheel" (job 12): WheelSimpleFSM with its wheel of twelve positions, a start-spin button, the
+// Scene "simplewheel": WheelSimpleFSM with its wheel of twelve positions, a start-spin button, the
 // camera its swipes are measured with, a SoundMgr and a RandomMgr.
 public sealed class SimpleWheelScene
 {

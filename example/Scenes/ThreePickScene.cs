@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-// Scene "threepick" (job 10): ThreePickFSM on its panel sprite, three chips (ButtonScripts) on three helper
+// Scene "threepick": ThreePickFSM on its panel sprite, three chips (ButtonScripts) on three helper
 // places, the "pick" / "picked" texts and the CustomFont its values are written in.
 public sealed class ThreePickScene
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-// Scene "wheel" (job 11): WheelFSM with its credit wheel (ten award places) and multiplier wheel (eight), the wheel
+// Scene "wheel": WheelFSM with its credit wheel (ten award places) and multiplier wheel (eight), the wheel
 // camera on its animated rig, the BonusStatusScreen with its spin button and win meter, the CustomFont the values are
 // written in, a SoundMgr, a RandomMgr and ConfigMath (which gives the wheel its values and weights).
 // The base game hands the bonus on through IBonus: Run does the same.
