@@ -339,9 +339,9 @@ public class PickBonusFSM : MonoBehaviour, IBonus, ICamera, IPick
 
 				case 1:
 					oc.OutcomeResult = OutcomeFSM.EResult.ER_none;	
-					int wheel = rng.ValueFromWeighted(rowValues[numScatters][curRow]);
-					wheel *= betPerLine;
-					oc.OutcomeValue = wheel;
+					int cval = rng.ValueFromWeighted(rowValues[numScatters][curRow]);
+					cval *= betPerLine;
+					oc.OutcomeValue = cval;
 					break;
 
 				default:
@@ -352,9 +352,9 @@ public class PickBonusFSM : MonoBehaviour, IBonus, ICamera, IPick
 			else
 			{
 				oc.OutcomeResult = OutcomeFSM.EResult.ER_none;	
-				int plist = rng.ValueFromWeighted(rowValues[numScatters][curRow]);
-				plist *= betPerLine;
-				oc.OutcomeValue = plist;
+				int cval = rng.ValueFromWeighted(rowValues[numScatters][curRow]);
+				cval *= betPerLine;
+				oc.OutcomeValue = cval;
 			}
 
 			// position picks ---
