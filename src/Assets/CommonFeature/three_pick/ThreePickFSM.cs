@@ -275,11 +275,11 @@ public class ThreePickFSM : MonoBehaviour {
 
         if (doIt)
         {
-            List<int> cues = new List<int>();
-            cues.Add(8);
-            cues.Add(10);
-            cues.Add(15);
-            StartIt(cues);
+            List<int> values = new List<int>();
+            values.Add(8);
+            values.Add(10);
+            values.Add(15);
+            StartIt(values);
             doIt = false;
         }
 	}
