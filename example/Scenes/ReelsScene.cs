@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-// Scene "reels" (job 1): five reels Reel0..Reel4 under one parent, a camera, ReelControl beside the reels with its
+// Scene "reels": five reels Reel0..Reel4 under one parent, a camera, ReelControl beside the reels with its
 // five audio sources, and a spin button that ReelControl listens to.
 public sealed class ReelsScene
 {

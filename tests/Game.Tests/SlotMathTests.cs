@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4-7: the public calls the games rest on (RandomMgr, Evaluator, EvaluatorReel, EvaluatorCard).
+// The public calls the games rest on (RandomMgr, Evaluator, EvaluatorReel, EvaluatorCard).
 // Reels are drawn as rows of letters: A=H1 B=H2 K=L1 Q=L2 J=L3 W=wild S=scatter; every reel stops at 1 and shows
 // offsets -1 (top row) to rows-2, so its strip is its column.
 public class SlotMathTests : HostTest
