@@ -853,7 +853,7 @@ public partial class Evaluator
         {
             for (int i = 0; (i < match.Count); i++)
             {
-                ESymbols s = (ESymbols)match[i];
+                ESymbols s = match[i];
                 if (symbolReplaceDict.ContainsKey(s))
                 {
                     match[i] = symbolReplaceDict[s];
