@@ -816,8 +816,7 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
     {
         if ( flat )
         {
-            float dist_ = ( symbolHeight * symbol.WheelIndex ) - -curAngle;
-            return dist_;
+            return ( symbolHeight * symbol.WheelIndex ) - -curAngle;
         }
         float symbolTheta = ( 360f / reelNodes.Length ) * ( symbol.WheelIndex );
         float dist = symbolTheta - -curAngle;
@@ -1113,8 +1112,7 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
         }
 
         curAngle -= velocity.y * pixelVelocityToAngle * visibleSymbolsScale * deltaTime;
-        float val = Mathf.RoundToInt( curAngle * 10000f ) / 10000f;
-        curAngle = val;
+        curAngle = Mathf.RoundToInt( curAngle * 10000f ) / 10000f;
     }
 
     // Useful for me
