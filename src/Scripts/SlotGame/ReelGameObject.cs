@@ -178,24 +178,24 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
             // Position Vector for Each reel
             Vector3 pos = flat ? new Vector3( 0, 0, 1 ) : new Vector3( 0, Mathf.Sin( curTheta ), Mathf.Cos( curTheta ) );
 
-            GameObject blah = new GameObject();
-            reelNodes[ q ] = blah.transform;
-            blah.name = "Node " + q;
-            blah.transform.position = Vector3.zero;
-            blah.transform.localPosition = Vector3.zero;
-            blah.transform.localScale = Vector3.one;
-            blah.transform.parent = gameObject.transform;
+            GameObject node = new GameObject();
+            reelNodes[ q ] = node.transform;
+            node.name = "Node " + q;
+            node.transform.position = Vector3.zero;
+            node.transform.localPosition = Vector3.zero;
+            node.transform.localScale = Vector3.one;
+            node.transform.parent = gameObject.transform;
 
             // Create a vector that is orthogonal to the positioning vector that is also orthogonal to the reel (just used for rotation)
             Vector3 dimensionAxis = Vector3.Cross( gameObject.transform.right, pos );
-            blah.transform.localRotation = Quaternion.LookRotation( pos, -dimensionAxis );
-            blah.transform.localPosition = flat ? Vector3.zero + blah.transform.up * q * symbolHeight : blah.transform.forward * -y;
+            node.transform.localRotation = Quaternion.LookRotation( pos, -dimensionAxis );
+            node.transform.localPosition = flat ? Vector3.zero + node.transform.up * q * symbolHeight : node.transform.forward * -y;
 
             // Add graphics to the reel
             SpriteGameObject sgo = SpriteGameObject.CreateSpriteGameObject( referenceSprite.imageName, Vector3.zero );
-            blah.transform.localScale = Vector3.one;
+            node.transform.localScale = Vector3.one;
             sgo.transform.parent = null;
-            sgo.transform.parent = blah.transform;
+            sgo.transform.parent = node.transform;
             sgo.transform.position = Vector3.zero;
             sgo.transform.localPosition = Vector3.zero;
             sgo.transform.rotation = Quaternion.identity;
