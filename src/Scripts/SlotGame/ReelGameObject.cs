@@ -756,8 +756,8 @@ public class ReelGameObject : MonoBehaviour, IReelGameObject
     {
         while ( wheelSymbolQ.Count > 0 )
         {
-            WheelIndexStopIndex sgo = wheelSymbolQ.Dequeue();
-            RemoveSymbolFromWheel( sgo );
+            WheelIndexStopIndex wisi = wheelSymbolQ.Dequeue();
+            RemoveSymbolFromWheel( wisi );
         }
 
         int reelCenterStop = GetReelCenterStop();
