@@ -961,9 +961,9 @@ public struct SExpandInfo
         List<ScatterPayWin> spwLst = new List<ScatterPayWin>();
 
         // Check Scatter Pay bonuses -----
-        foreach (var pair in scatterPays)
+        foreach (var sp in scatterPays)
         {
-            ScatterPayWin ret = CheckScatterBonus(pair);
+            ScatterPayWin ret = CheckScatterBonus(sp);
             if(ret != null)
             {
                 spwLst.Add(ret);
@@ -1025,9 +1025,9 @@ public struct SExpandInfo
         List<ScatterPayWin> spwLst = new List<ScatterPayWin>();
 
         // Check Scatter Pay bonuses -----
-        foreach (var pair in scatterPays)
+        foreach (var sp in scatterPays)
         {
-            ScatterPayWin ret = CheckScatterBonus(pair);
+            ScatterPayWin ret = CheckScatterBonus(sp);
             if (ret != null)
             {
                 spwLst.Add(ret);
