@@ -367,7 +367,7 @@ public class WitchFreeSpinFSM : ReelControlFSM
 		
 		for(int i = 0; i < 10; ++i)
 		{
-			steamList.Add(UnityEngine.Object.Instantiate(steamPrefab));
+			steamList.Add((ParticleSystem)UnityEngine.Object.Instantiate(steamPrefab));
 		}
 	}
 	
