@@ -850,7 +850,7 @@ public class PickBonusFSM : MonoBehaviour, IBonus, ICamera, IPick
 				pickList.Add(i);
 			}
 
-			for (int j = 0; (pickList.Count > 0) && (poop == false); j++)
+			while ((pickList.Count > 0) && (poop == false))
 			{
 				int pick = pickList[rng.GetRange(0, pickList.Count - 1)];
 				pickList.Remove(pick);
